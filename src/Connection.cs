@@ -1,0 +1,65 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Editor-side link between an out point and an in point. Only one of the two generator fields is
+/// set, depending on which constructor ran; the other stays null.
+/// </summary>
+public class Connection
+{
+    public ConnectionPoint inPoint;
+    public ConnectionPoint outPoint;
+    public Action<Connection> OnClickRemoveConnection;
+
+    private RoomGeneratorRule _roomGenRule;
+    private WorldGeneratorRule _worldGenRule;
+    private NextRule _nextRule;
+    private GUIStyle _probabilityStyle;
+    public static bool isControlDown;
+    private bool _deleted = false;
+    Texture2D bgTexture;
+
+    public Connection(ConnectionPoint inPoint, ConnectionPoint outPoint, Action<Connection> OnClickRemoveConnection, NextRule rule, RoomGeneratorRule _rg)
+    {
+        // A 1x1 half-transparent black texture, meant to be stretched as a label background.
+        // SetPixel alone does not upload it to the GPU until Apply is called.
+        bgTexture = new Texture2D(1, 1);
+        bgTexture.SetPixel(0, 0, new Color(0, 0, 0, 0.5f));
+
+        _roomGenRule = _rg;
+
+        // Rich text is enabled so the probability label can carry colour tags.
+        _probabilityStyle = new GUIStyle();
+        _probabilityStyle.fontStyle = FontStyle.Bold;
+        _probabilityStyle.fontSize = 12;
+        _probabilityStyle.richText = true;
+
+        this._nextRule = rule;
+        this.inPoint = inPoint;
+        this.outPoint = outPoint;
+        this.OnClickRemoveConnection = OnClickRemoveConnection;
+    }
+    public Connection(ConnectionPoint inPoint, ConnectionPoint outPoint, Action<Connection> OnClickRemoveConnection, NextRule rule, WorldGeneratorRule _wg)
+    {
+        bgTexture = new Texture2D(1, 1);
+        bgTexture.SetPixel(0, 0, new Color(0, 0, 0, 0.5f));
+
+        _worldGenRule = _wg;
+
+        _probabilityStyle = new GUIStyle();
+        _probabilityStyle.fontStyle = FontStyle.Bold;
+        _probabilityStyle.fontSize = 12;
+        _probabilityStyle.richText = true;
+
+        this._nextRule = rule;
+        this.inPoint = inPoint;
+        this.outPoint = outPoint;
+        this.OnClickRemoveConnection = OnClickRemoveConnection;
+    }
+
+    public void Draw()
+    {
+    }
+}
+
+public enum ConnectionPointType { In, Out }

@@ -1,0 +1,31 @@
+using UnityEngine;
+using UnityEngine.AI;
+
+public class InteractGenerateDungeon : MonoBehaviour
+{
+    [HideInInspector]
+    public bool generationStarted;
+    public AudioClip generateSound;
+
+    private void OnTriggerEnter(Collider other)
+    {
+        if (!Util.IsPlayerTag(other.tag)) {
+            return;
+        }
+
+        Debug.Log("GENERATION STARTED FOR DUNGEON!");
+        // The 0.5 s delay runs StartGeneration once per player entry; several entries queue
+        // several generations.
+        Invoke("StartGeneration", 0.5f);
+    }
+
+    void StartGeneration()
+    {
+        AudioManager.instance.PlayOneShotAt(transform.position, 1.0f, 1.0f, 1.0f, generateSound, 10, 12);
+
+        GameHandler.instance.inventory.ClearInventory();
+        // Inventory is cleared before the new dungeon is built.
+        GameHandler.instance.GenerateNewDungeon(true); // true since progress
+        GameHandler.instance.onScreenInfos.ShowOnScreenInfo("Overgrown Dungeon", "Floor 1", 3.0f);
+    }
+}
