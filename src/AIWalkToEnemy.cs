@@ -53,6 +53,15 @@ public class AIWalkToEnemy : AI
 
     protected virtual void OnReachedStopDistance() {}
 
+    /// <summary>
+    /// A minion spawned by a boss chases the player wherever they are.
+    /// </summary>
+    public void SetAlwaysAttackPlayer()
+    {
+        recognitionDistance = float.MaxValue;
+        looseDistance = float.MaxValue;
+    }
+
     private void FixedUpdate()
     {
         if ((bool)rb == false)

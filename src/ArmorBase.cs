@@ -1,6 +1,3 @@
-using RPG;
-using RPG.Audio;
-using RPG.HUD;
 using UnityEngine;
 using VRTK;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UIElements;
 
 /// <summary>
 /// Projectile that damages the player on trigger or enemies and props on collision, and dies after
@@ -72,7 +71,7 @@ public class BulletBase : LivingBase
             EnemyBase enemyBase = collision.gameObject.GetComponent<EnemyBase>();
             if ((bool)enemyBase)
             {
-                enemyBase.DoHit(this.gameObject, bulletDamage, attackType);
+                enemyBase.DoHit(this.gameObject, bulletDamage, attackType, collision.GetContact(0).point);
             }
 
         }

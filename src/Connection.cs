@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEditor;
 
 /// <summary>
 /// Editor-side link between an out point and an in point. Only one of the two generator fields is
@@ -59,6 +60,33 @@ public class Connection
 
     public void Draw()
     {
+        if (_deleted)
+            return;
+
+        // A renamed rule keeps the next rules that point at it.
+        _nextRule.nextName = inPoint.node.title;
+
+        Vector2 from = outPoint.rect.position + new Vector2(outPoint.rect.width, outPoint.rect.height) * 0.5f;
+        Vector2 to = inPoint.rect.position + new Vector2(inPoint.rect.width, inPoint.rect.height) * 0.5f;
+        Vector2 middle = (from + to) * 0.5f;
+        Handles.DrawLine(from, to);
+
+        _probabilityStyle.normal.background = bgTexture;
+        GUI.Label(new Rect(middle.x - 20f, middle.y - 24f, 40f, 16f), "<color=white>" + _nextRule.probability + "</color>", _probabilityStyle);
+
+        if (GUI.Button(new Rect(middle.x - 8f, middle.y - 8f, 16f, 16f), "x"))
+        {
+            // Drops the next rule from whichever rule holds it.
+            if (_roomGenRule != null)
+                foreach (RoomGeneratorRule.RoomGenRule r in _roomGenRule.ruleset)
+                    if (r.nextRules != null) r.nextRules = Array.FindAll(r.nextRules, n => n != _nextRule);
+            if (_worldGenRule != null)
+                foreach (WorldGeneratorRule.WorldGenRule r in _worldGenRule.ruleset)
+                    if (r.nextRules != null) r.nextRules = Array.FindAll(r.nextRules, n => n != _nextRule);
+            _deleted = true;
+            if (OnClickRemoveConnection != null)
+                OnClickRemoveConnection(this);
+        }
     }
 }
 

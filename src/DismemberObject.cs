@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using UnityEngine.Animations;
 /// <summary>
 /// A component that gets attached to an object that should be turned into ragdoll
 /// </summary>

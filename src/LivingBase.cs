@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using System.Linq;
-using Unity.Collections.LowLevel.Unsafe;
 
 #region Debuff Werte
 public enum EFFECT
@@ -12,7 +11,8 @@ public enum EFFECT
     CONFUSION_SILENT,
     FIRE,
     POISON,
-    NEUROTOXIN
+    NEUROTOXIN,
+    LIGHTING
 
 }
 #endregion

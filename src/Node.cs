@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using UnityEngine.AI;
 using System.Linq;
+using UnityEditor;
 
 /// <summary>
 /// One rule in the graph editor. It wraps either a world rule or a room rule, and the unused one
@@ -84,6 +85,11 @@ public class Node
 
     public void Draw()
     {
+        // Typing renames the rule, so the title follows its name.
+        title = _roomRule != null ? _roomRule.ruleName : _worldRule.ruleName;
+        inPoint.Draw();
+        outPoint.Draw();
+        GUI.Box(rect, title, style);
     }
 
     /// <summary>
@@ -218,6 +224,9 @@ public class Node
 
     private void ProcessContextMenu()
     {
+        GenericMenu menu = new GenericMenu();
+        menu.AddItem(new GUIContent("Remove node"), false, OnClickRemoveNode);
+        menu.ShowAsContext();
     }
 
     private void OnClickRemoveNode()

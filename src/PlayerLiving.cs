@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Valve.VR;
-using UnityEngine.SceneManagement;
 using VRTK;
 using System.Collections.Generic;
 
@@ -164,7 +162,7 @@ public class PlayerLiving : LivingBase
         // Waits one frame before teleporting far away, then one more before returning home, so the
         // reset happens off the level.
         yield return null;
-        GameHandler.instance.TeleportTo(Vector3.one * 1000f);
+        GameHandler.instance.TeleportTo(Vector3.one * 1000f, false);
         ResetPlayerStats();
         GameHandler.instance.inventory.ClearInventory();
         yield return null;

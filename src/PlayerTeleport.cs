@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using VRTK;
-using Valve.VR;
 
 /// <summary>
 /// Klasse zum Teleportieren des Spielers

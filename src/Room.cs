@@ -1,4 +1,3 @@
-using ExtensionMethods;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using VRTK;
-using VRTK.GrabAttachMechanics;
 
 public class SwordInGroundSpawner : MonoBehaviour
 {

@@ -128,8 +128,8 @@ public class WorldGenerator : MonoBehaviour
         {
             // All rooms start inside a unit circle, so they overlap heavily and the physics steps
             // have to spread them out.
-            Vector2 rand = UnityEngine.Random.insideUnitCircle;
-            GameObject roomObj = Instantiate(blueprintCreator, new Vector3(rand.x, 0, rand.y), Quaternion.identity);
+            Vector2 randPos = UnityEngine.Random.insideUnitCircle;
+            GameObject roomObj = Instantiate(blueprintCreator, new Vector3(randPos.x, 0, randPos.y), Quaternion.identity);
             roomObj.GetComponent<BlueprintCreator>().CreateBlueprint(_x);
             roomObj.transform.SetParent(this.transform);
             int rot = UnityEngine.Random.Range(0, 4);
