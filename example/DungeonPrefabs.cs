@@ -28,7 +28,7 @@ public static class DungeonPrefabs
         Add<SphereCollider>(blueprint);
         Rigidbody body = Add<Rigidbody>(blueprint);
         body.useGravity = false;
-        body.constraints = RigidbodyConstraints.FreezeRotation;
+        body.constraints = RigidbodyConstraints.FreezePositionY | RigidbodyConstraints.FreezeRotation;
 
         GameObject bat = Obj("Bat", root, Vector3.zero, "Enemy");
         Art("Body", bat.transform, Vector3.zero, Vector3.one * 0.4f, 0, false);

@@ -113,7 +113,11 @@ namespace UnityEngine
         /// <summary>Forgets the whole scene and restarts the clock.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in GameObject.AllLive) go.destroyed = true;
+            foreach (GameObject go in GameObject.AllLive)
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             GameObject.ClearAll();
             behaviours.Clear();
             invokes.Clear();

@@ -117,6 +117,25 @@ namespace UnityEngine
                 }
         }
 
+        /// <summary>A new component's serialized fields are never null: empty arrays, lists, strings and values.</summary>
+        internal static void InitFields(object target, int depth = 0)
+        {
+            foreach (FieldInfo f in Fields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.DeclaringType.Assembly == engine || f.GetValue(target) != null || !Serializable(t) || depth > 7) continue;
+                if (t == typeof(string)) f.SetValue(target, "");
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+                else if (t.IsClass && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null && !typeof(Object).IsAssignableFrom(t) && t.Assembly != engine)
+                {
+                    object value = Activator.CreateInstance(t, true);
+                    InitFields(value, depth + 1);
+                    f.SetValue(target, value);
+                }
+            }
+        }
+
         internal static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth = 0)
         {
             foreach (FieldInfo f in Fields(from.GetType()))

@@ -74,7 +74,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name, source.activeSelf, false);
+            var copy = new GameObject(source.name, source.activeSelf, false, source.transform.GetType());
             map[source] = copy;
             copy.tag = source.tag;
             copy.layer = source.layer;
@@ -152,15 +152,18 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true, true) { }
-        public GameObject(string name, params Type[] components) : this(name)
+        // A Transform type among the components (RectTransform) takes the place of the plain Transform.
+        public GameObject(string name, params Type[] components)
+            : this(name, true, true, Array.Find(components, t => typeof(Transform).IsAssignableFrom(t)))
         {
-            foreach (Type t in components) AddComponent(t);
+            foreach (Type t in components)
+                if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
         }
-        internal GameObject(string name, bool active, bool register)
+        internal GameObject(string name, bool active, bool register, Type transformType = null)
         {
             this.name = name;
             this.active = active;
-            AddComponentRaw(typeof(Transform));
+            AddComponentRaw(transformType ?? typeof(Transform));
             if (register) Register(this);
         }
 
@@ -215,6 +218,7 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.owner = this;
+            Serialization.InitFields(c);
             components.Add(c);
             return c;
         }
