@@ -124,7 +124,10 @@ public static class DungeonPrefabs
     static void Interior(GameObject room, int w, int d, GameObject deco, GameObject lootPiece, GameObject enemy)
     {
         GameObject floor = Piece(room.name + "Floor");
-        Art("Ground", floor.transform, new Vector3(0, -0.1f, 0), new Vector3(w, 0.2f, d), ground, true);
+        // One ground tile a cell: ComponentGenerator turns ground back to no rotation, which only square tiles survive.
+        for (float x = 2 - w / 2f; x < w / 2f; x += 4)
+            for (float z = 2 - d / 2f; z < d / 2f; z += 4)
+                Art("Ground", floor.transform, new Vector3(x, -0.1f, z), new Vector3(4, 0.2f, 4), ground, true);
         SpawnPosition(floor.transform, new Vector3(2 - w / 2f, 0, d / 2f - 2), enemy);
         RoomComponent component = floor.GetComponent<RoomComponent>();
         component.nextConnectPos = new[] { Connect(floor.transform, new Vector3(2 - w / 2f, 0, 2 - d / 2f), 0), Connect(floor.transform, new Vector3(w / 2f - 2, 0, d / 2f - 2), 180) };

@@ -16,7 +16,8 @@ public static class Program
         EngineLoop.RunSeconds(run);
         if (args.Contains("--generate"))
         {
-            Scene.headset.position = Scene.generateDungeon.transform.position;
+            Vector3 step = Scene.generateDungeon.transform.position - Scene.headset.position;
+            Scene.cameraRig.position += new Vector3(step.x, 0, step.z);
             EngineLoop.RunSeconds(run);
         }
 

@@ -31,6 +31,7 @@ public static class Scene
     public static ButtonEndRun endRunButton;
     public static Settings settings;
     public static SettingsItem[] settingsItems;
+    public static UpgradeOrb[] upgradeOrbs;
     public static WorldGenerator worldGenerator;
 
     static PhysicMaterial stone, wood, grass, flesh;
@@ -298,7 +299,7 @@ public static class Scene
     // button and the settings board.
     static void BuildHomeBase(Transform root, GameHandler gh)
     {
-        homeBase = gh.homeBaseObject = Obj("HomeBase", root, new Vector3(0, 0, -100));
+        homeBase = gh.homeBaseObject = Obj("HomeBase", root, new Vector3(0, 0, -1000));
         Transform home = homeBase.transform;
         GameObject floor = Obj("Floor", home, new Vector3(0, -0.1f, 0), "Untagged", LayerMask.NameToLayer("Ground"));
         floor.transform.localScale = new Vector3(12, 0.2f, 12);
@@ -340,6 +341,38 @@ public static class Scene
         }
         // The turn mode changes what the angle entry shows.
         settingsItems[3].refreshOnSelfUpdate = new[] { settingsItems[4] };
+
+        // Two upgrade orbs bought with ancient coins, the second unlocked by the first.
+        upgradeOrbs = new UpgradeOrb[2];
+        for (int i = 0; i < upgradeOrbs.Length; i++)
+        {
+            GameObject go = Obj("UpgradeOrb" + i, home, new Vector3(-2 + 1.5f * i, 1.2f, 5));
+            Add<SphereCollider>(go).radius = 0.2f;
+            Add<VRTK_InteractableObject>(go).isUsable = true;
+            GameObject bg = Obj("Background", go.transform, Vector3.zero);
+            Add<SpriteRenderer>(bg).sprite = new Sprite { name = "OrbUnlocked" };
+            Add<SpriteRenderer>(Obj("Item", bg.transform, Vector3.zero));
+            UpgradeOrb orb = upgradeOrbs[i] = Add<UpgradeOrb>(go);
+            orb.predecessor = i > 0 ? upgradeOrbs[i - 1] : null;
+            orb.price = 2 + 2 * i;
+            orb.textColorLocked = Color.gray;
+            orb.textColorUnlocked = Color.white;
+            orb.textColorBought = Color.yellow;
+            orb.lockedBGSprite = new Sprite { name = "OrbLocked" };
+            orb.unlockedBGSprite = bg.GetComponent<SpriteRenderer>().sprite;
+            orb.boughtBGSprite = new Sprite { name = "OrbBought" };
+            orb.textTitle = OrbText("Title", go.transform, "Orb " + (i + 1));
+            orb.textDesc = OrbText("Description", go.transform, "Costs " + orb.price + " ancient coins");
+        }
+    }
+
+    static TextMesh OrbText(string name, Transform parent, string text)
+    {
+        GameObject go = Obj(name, parent, new Vector3(0, 0.3f, 0));
+        Add<MeshRenderer>(go);
+        TextMesh mesh = Add<TextMesh>(go);
+        mesh.text = text;
+        return mesh;
     }
 
     static ImpactHandler ImpactHandlerOn(GameObject go)

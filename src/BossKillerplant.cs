@@ -91,6 +91,7 @@ public class BossKillerplant : EnemyBase
 
     public override void OnDeath(GameObject source)
     {
+        _forceKilled = true;
         base.OnDeath(source);
         upgradeTable.GetComponent<PerkUpgradeTable>().SpawnUpgrades();
         foreach (Animator leafAnimator in leafAnimators)

@@ -176,8 +176,23 @@ public class ComponentGenerator : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// While the rule asks for it, tells whether the new piece's box overlaps a piece already grown
+    /// in this room, other than the one it attaches to; touching faces do not count.
+    /// </summary>
     bool IntersectsWithWorld(GameObject _obj, Transform _connectPos)
     {
+        BoxCollider box = _obj.GetComponent<BoxCollider>();
+        if (!generatorRule.needsIntersectionCheck || box == null) return false;
+        Bounds bounds = box.bounds;
+        bounds.Expand(-0.01f);
+        RoomComponent attachedTo = _connectPos.GetComponentInParent<RoomComponent>();
+        foreach (RoomComponent other in GetComponentsInChildren<RoomComponent>()) {
+            BoxCollider otherBox = other.GetComponent<BoxCollider>();
+            if (other.gameObject != _obj && other != attachedTo && otherBox != null && bounds.Intersects(otherBox.bounds)) {
+                return true;
+            }
+        }
         return false;
     }
 }

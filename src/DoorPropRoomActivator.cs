@@ -15,6 +15,16 @@ public class DoorPropRoomActivator : MonoBehaviour
 
     public AudioClip openSound;
 
+    void Start()
+    {
+        // Registers with its room, so Room.ForceCloseAllDoors and ForceOpenAllDoors reach it.
+        Room room = GetComponentInParent<Room>();
+        if (room != null)
+        {
+            room.connectedDoorPropRoomActivators.Add(this);
+        }
+    }
+
     public void AddObjectsToWatch(LivingBase living)
     {
         if(living == null)

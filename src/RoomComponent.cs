@@ -47,6 +47,10 @@ public class RoomComponent : MonoBehaviour
             eo.DecideEitherOr();
         }
 
+        foreach (ChanceToDestroyOnSpawn cd in GetComponentsInChildren<ChanceToDestroyOnSpawn>()) {
+            cd.Execute();
+        }
+
         // After this the component can no longer be attached to or extended.
         if (startConnectPos != null) {
             DestroyImmediate(startConnectPos.gameObject);

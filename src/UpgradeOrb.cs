@@ -1,4 +1,5 @@
 using UnityEngine;
+using VRTK;
 
 /// <summary>
 /// Attach this script to a buy-able perk-orb
@@ -53,6 +54,17 @@ public class UpgradeOrb : MonoBehaviour
             predecessor.successor = this;
 
         UpdateLockStatus();
+        GetComponent<VRTK_InteractableObject>().InteractableObjectUsed += UpgradeOrb_InteractableObjectUsed;
+    }
+
+    private void UpgradeOrb_InteractableObjectUsed(object sender, InteractableObjectEventArgs e)
+    {
+        PlayerLiving player = GameHandler.instance.playerLiving;
+        if (bought || !Unlocked || player.globalAncientCoins < price)
+            return;
+
+        player.globalAncientCoins -= price;
+        BuyUpgrade();
     }
 
     /// <summary>
