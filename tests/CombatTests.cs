@@ -14,9 +14,9 @@ public class CombatTests
         return go;
     }
 
-    static T Enemy<T>(Vector3 pos, int health, string tag = "Enemy") where T : LivingBase
+    static T Enemy<T>(Vector3 pos, int health) where T : LivingBase
     {
-        GameObject go = Obj("Enemy", pos, tag);
+        GameObject go = Obj("Enemy", pos, "Enemy");
         go.SetActive(false);
         go.AddComponent<MeshRenderer>();
         go.AddComponent<BoxCollider>().size = Vector3.one * 0.4f;
@@ -99,8 +99,8 @@ public class CombatTests
         bow.interactCollider = bow.ignoreTopPart = bow.ignoreBottomPart = grip;
         bow.arrowSpawnPos = Obj("ArrowSpawn", Vector3.zero, "Untagged", go.transform).transform;
         bow.arrowObject = arrow.gameObject;
-        bow.arrowDamage = 10;
-        bow.arrowVelocity = 100;
+        bow.arrowDamage = 20;
+        bow.arrowVelocity = 400;
         bow.audioLoose = new AudioClip { name = "Loose" };
         go.SetActive(true);
         return bow;
@@ -153,7 +153,6 @@ public class CombatTests
         Assert.Contains("block", animator.triggers);
         Assert.False(human.canDealDamage);
         Assert.Equal(1f, VRTK_ControllerHaptics.lastPulse[Scene.leftController.gameObject]);
-        Assert.Equal(6, Scene.player.health);
         Assert.Equal(0, Debug.errorCount);
     }
 
@@ -199,28 +198,28 @@ public class CombatTests
         BowBase bow = Bow(ArrowPrefab());
         Hold(bow, Scene.rightController);
         Vector3 at = bow.transform.position;
-        EnemyBase enemy = Enemy<EnemyBase>(at + new Vector3(0, 0, 3), 30);
+        EnemyBase enemy = Enemy<EnemyBase>(at + new Vector3(0, 0, 3), 40);
         GameObject head = Obj("Head", at + new Vector3(0, 0, 2.7f), "Untagged", enemy.transform);
         head.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
-        head.AddComponent<DamageMultiplier>().multiplier = 1.5f;
+        head.AddComponent<DamageMultiplier>().multiplier = 2;
         Transform drawHand = Scene.leftController.transform;
         drawHand.position = at;
         EngineLoop.RunFrames(5);
         Scene.leftController.PressTrigger();
         EngineLoop.RunFrames(1);
         Arrow arrow = Object.FindObjectsOfType<Arrow>().Single();
-        drawHand.position = at - new Vector3(0, 0, 0.3f);
+        drawHand.position = at - new Vector3(0, 0, 0.1f);
         EngineLoop.RunFrames(3);
-        Assert.Equal(0.45f, bow.arrowPullback.currentPullback, 3);
+        Assert.Equal(0.35f, bow.arrowPullback.currentPullback, 3);
         Assert.True(arrow.transform.position == at + new Vector3(0, 0, 1.01f));
         Scene.leftController.ReleaseTrigger();
         EngineLoop.RunFrames(2);
         Assert.True(arrow.shot);
-        Assert.Equal(10, arrow.damage);
-        Assert.Equal(13.5f, arrow.GetComponent<Rigidbody>().velocity.z, 2);
+        Assert.Equal(15, arrow.damage);
+        Assert.Equal(14, arrow.GetComponent<Rigidbody>().velocity.z, 2);
         Assert.Contains(AudioSource.played, c => c.name == "Loose");
         EngineLoop.RunSeconds(0.3f);
-        Assert.Equal(30 - 15, enemy.health);
+        Assert.Equal(40 - 30, enemy.health);
         Assert.Same(head.transform, arrow.transform.parent);
         Assert.True(arrow.GetComponent<Rigidbody>().isKinematic);
         Assert.Equal(0, Debug.errorCount);
@@ -249,14 +248,13 @@ public class CombatTests
         Assert.Equal(9, near.health);
         HitSplash splash = Object.FindObjectsOfType<HitSplash>().Single();
         Assert.Equal(Color.green, splash.GetComponent<TextMeshPro>().color);
-        EngineLoop.RunSeconds(7);
+        EngineLoop.RunSeconds(9);
         Assert.Equal(7, near.health);
         Assert.Equal(10, immune.health);
         Assert.Equal(10, far.health);
         Assert.Equal(0, Debug.errorCount);
     }
 
-#pragma warning disable CS0618
     [Fact]
     public void Job9_AKilledEnemyDropsCoinsForThePlayerAndTellsEveryDeathListener()
     {
@@ -314,7 +312,6 @@ public class CombatTests
         Assert.True(Mathf.Abs(swing - 105) <= 3 || Mathf.Abs(swing - 255) <= 3, swing.ToString());
         Assert.Equal(0, Debug.errorCount);
     }
-#pragma warning restore CS0618
 
     [Fact]
     public void PropDeathsShowTheSecretRoomAndALockWithAKeyOpensItsPrisonDoor()

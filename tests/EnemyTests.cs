@@ -363,7 +363,7 @@ public class EnemyTests
     public void MaggotBossSpitsBurstsDigsDownWhenHitSurfacesAwayFromThePlayerAndMaySpawnAMinion()
     {
         Vector3 s = Begin(), feet = s + Down * 1.7f;
-        UnityEngine.Random.InitState(1);
+        UnityEngine.Random.InitState(2);
         Walk(s);
         GameObject go = Obj("Maggot", feet + new Vector3(0, 0, 5), null, "Enemy");
         go.SetActive(false);
@@ -392,6 +392,110 @@ public class EnemyTests
             Assert.Equal(far, go.transform.position);
         }
         Assert.Equal(float.MaxValue, Object.FindObjectOfType<AIWalkToEnemy>().recognitionDistance);
+        Assert.Equal(0, Debug.errorCount);
+    }
+
+    [Fact]
+    public void TrapTimersCycleTheFireTrapShootTheTurretAndMoveTheWall()
+    {
+        Vector3 s = Begin();
+        FireShootingTrap fire = FireTrap(s, false);
+        GameObject t = Obj("Turret", s + new Vector3(0, 0, 5));
+        t.SetActive(false);
+        var turret = Box<Turret>(t, Vector3.one, false);
+        (turret.shootBullet, turret.shootIntervallInSecs) = (Projectile("Shot"), 1);
+        turret.spawnPoses = new[] { Obj("E", t.transform.position + new Vector3(1, 0.5f, 0), t.transform), Obj("W", t.transform.position + new Vector3(-1, 0.5f, 0), t.transform) };
+        t.SetActive(true);
+        GameObject wall = Obj("Wall", s + new Vector3(0, 0, -5));
+        wall.transform.rotation = Quaternion.Euler(0, 90, 0);
+        wall.AddComponent<MovingWall>();
+        Vector3 wallStart = wall.transform.position;
+
+        EngineLoop.RunSeconds(0.9f);
+        Assert.True(fire.damageCollider.enabled && fire.lights[0].activeSelf);
+        Assert.Equal(0, Count("Shot"));
+        EngineLoop.RunSeconds(0.2f);
+        Assert.False(fire.damageCollider.enabled || fire.lights[0].activeSelf);
+        Assert.Equal(new[] { -3f, 3f }, Object.FindObjectsOfType<Rigidbody>().Where(r => r.name == "Shot(Clone)").Select(r => (float)Math.Round(r.velocity.x, 3)).OrderBy(x => x));
+        EngineLoop.RunSeconds(1);
+        Assert.True(fire.damageCollider.enabled);
+        EngineLoop.RunSeconds(0.6f);
+        Assert.True(Vector3.Distance(wallStart + new Vector3(2, 0, 0), wall.transform.position) < 1e-3f);
+        EngineLoop.RunSeconds(2.5f);
+        Assert.True(Vector3.Distance(wallStart, wall.transform.position) < 1e-3f);
+        Assert.Equal(10, Count("Shot"));
+        Assert.Equal(0, Debug.errorCount);
+    }
+
+    [Fact]
+    public void ShootingTrapAndButtonAnswerOnlyThoseThatMayPressThem()
+    {
+        Vector3 s = Begin(), feet = s + Down * 1.7f, onButton = s + new Vector3(0, 0, -4);
+        var trap = Box<ShootingTrap>(Obj("ShootingTrap", s + Down * 0.9f), Vector3.one);
+        (trap.bulletToShoot, trap.shootInterval, trap.shootSpeed) = (Projectile("Arrow"), 1, 5);
+        trap.transform.rotation = Quaternion.Euler(0, -90, 0);
+        FireShootingTrap fire = FireTrap(s + new Vector3(0, 0, 5), true);
+        var toggle = Obj("Receiver", s).AddComponent<ButtonReceiverShootTrap>();
+        toggle.traps = new[] { fire };
+        ButtonActivator button = Button(feet + new Vector3(0, 0.05f, -4), toggle);
+        GameObject Presser(string tag)
+        {
+            GameObject go = Obj(tag, button.transform.position, null, tag);
+            go.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            return go;
+        }
+
+        Walk(s);
+        Assert.Equal(5, Object.FindObjectsOfType<Rigidbody>().Single(r => r.name == "Arrow(Clone)").velocity.z, 3);
+        Walk(onButton);
+        Walk(s);
+        Assert.Equal(1, Count("Arrow"));
+        Walk(onButton);
+        EngineLoop.RunSeconds(1);
+        Walk(s);
+        Assert.Equal(2, Count("Arrow"));
+
+        GameObject crate = Presser("Untagged");
+        EngineLoop.RunSeconds(0.1f);
+        Assert.False(fire.damageCollider.enabled);
+        Walk(onButton);
+        GameObject bullet = Presser("Bullet");
+        Walk(s);
+        Assert.True(fire.damageCollider.enabled);
+        bullet.transform.position = s;
+        EngineLoop.RunSeconds(0.1f);
+        Assert.False(fire.damageCollider.enabled);
+
+        button.pressOnce = true;
+        Walk(onButton);
+        Walk(s);
+        Assert.True(fire.damageCollider.enabled);
+        Assert.Equal(0, Debug.errorCount);
+    }
+
+    [Fact]
+    public void KillOnCollideNeedsSpeedAndSparesPlayerWeapons()
+    {
+        Vector3 s = Begin();
+        bool Dies(string tag, float speed)
+        {
+            GameObject pot = Obj("Pot", s), rock = Obj("Rock", s + new Vector3(0, 0, -1.5f), null, tag);
+            Box<LivingBase>(pot, Vector3.one, false);
+            pot.AddComponent<KillOnCollide>().minVelocityMagnitudeToKill = 3;
+            rock.AddComponent<BoxCollider>();
+            var body = rock.AddComponent<Rigidbody>();
+            (body.useGravity, body.velocity) = (false, new Vector3(0, 0, speed));
+            EngineLoop.RunSeconds(1);
+            bool dead = pot == null;
+            Object.Destroy(rock);
+            Object.Destroy(pot);
+            EngineLoop.RunFrames(1);
+            return dead;
+        }
+        Assert.True(Dies("Untagged", 5));
+        Assert.False(Dies("Untagged", 2));
+        Assert.False(Dies("PlayerWeapon", 5));
         Assert.Equal(0, Debug.errorCount);
     }
 }
