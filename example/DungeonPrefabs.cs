@@ -225,16 +225,6 @@ public static class DungeonPrefabs
         return side == 0 ? new Vector3(1, 0, 0) : side == 1 ? new Vector3(0, 0, -1) : side == 2 ? new Vector3(-1, 0, 0) : new Vector3(0, 0, 1);
     }
 
-    static GameObject Obj(string name, Transform parent, Vector3 pos, string tag = "Untagged", int layer = 0)
-    {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent, false);
-        go.transform.localPosition = pos;
-        go.tag = tag;
-        go.layer = layer;
-        return go;
-    }
-
     // Placeholder art: a cube without mesh or material, scaled like a primitive, with its box collider if asked.
     static GameObject Art(string name, Transform parent, Vector3 pos, Vector3 scale, int layer, bool collider)
     {
@@ -246,18 +236,6 @@ public static class DungeonPrefabs
         return go;
     }
 
-    // Adds a component with what the inspector gives a new one: serialized arrays, lists and strings are empty, not null.
-    static T Add<T>(GameObject go) where T : Component
-    {
-        T c = go.AddComponent<T>();
-        for (Type t = typeof(T); t != null && t.Assembly == typeof(Room).Assembly; t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(c) != null) continue;
-                if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-                else if (f.FieldType == typeof(string)) f.SetValue(c, "");
-                else if (typeof(IList).IsAssignableFrom(f.FieldType) && f.FieldType.IsGenericType) f.SetValue(c, Activator.CreateInstance(f.FieldType));
-            }
-        return c;
-    }
+    static GameObject Obj(string name, Transform parent, Vector3 pos, string tag = "Untagged", int layer = 0) { return Scene.Obj(name, parent, pos, tag, layer); }
+    static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
 }

@@ -466,7 +466,7 @@ public static class Scene
         return go;
     }
 
-    static GameObject Obj(string name, Transform parent, Vector3 localPos, string tag = "Untagged", int layer = 0)
+    internal static GameObject Obj(string name, Transform parent, Vector3 localPos, string tag = "Untagged", int layer = 0)
     {
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent, false);
@@ -476,18 +476,5 @@ public static class Scene
         return go;
     }
 
-    // Adds a component with what the inspector gives a new one: serialized arrays, lists and strings are empty, not null.
-    static T Add<T>(GameObject go) where T : Component
-    {
-        T c = go.AddComponent<T>();
-        for (Type t = typeof(T); t != null && t.Assembly == typeof(GameHandler).Assembly; t = t.BaseType)
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-            {
-                if (f.IsDefined(typeof(NonSerializedAttribute), false) || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || f.GetValue(c) != null) continue;
-                if (f.FieldType.IsArray) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-                else if (f.FieldType == typeof(string)) f.SetValue(c, "");
-                else if (typeof(IList).IsAssignableFrom(f.FieldType) && f.FieldType.IsGenericType) f.SetValue(c, Activator.CreateInstance(f.FieldType));
-            }
-        return c;
-    }
+    static T Add<T>(GameObject go) where T : Component { return go.AddComponent<T>(); }
 }

@@ -75,7 +75,7 @@ public class BossKillerplantHead : MonoBehaviour
             // facing.
             var go = Instantiate(spitDamageObject, shootPos.position, Quaternion.identity).GetComponent<Rigidbody>();
             go.velocity = transform.forward * Random.Range(6f, 8f);
-            Destroy(go, 5f);
+            Destroy(go.gameObject, 5f);
             yield return new WaitForSeconds(0.6f);
         }
     }

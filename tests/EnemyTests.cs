@@ -12,6 +12,7 @@ public class EnemyTests
     static Vector3 Begin()
     {
         Scene.Build();
+        UnityEngine.Random.InitState(1);
         EngineLoop.RunFrames(3);
         return Scene.headset.position + new Vector3(20, 0, 0);
     }
