@@ -93,12 +93,6 @@ namespace UnityEditor
 
         public void ShowAsContext() { shown = this; }
 
-        /// <summary>Host side: the item texts, in order.</summary>
-        public List<string> itemTexts
-        {
-            get { return items.ConvertAll(i => i.Key); }
-        }
-
         /// <summary>Host side: clicks the item with this text, as a user picking it would.</summary>
         public void Click(string text)
         {
