@@ -85,10 +85,8 @@ public class RoomGeneratorRule : MonoBehaviour
             chances[i] = cRuleIndex;
             currentProb -= 0.01f;
 
-            if (currentProb <= 0) {
+            if (currentProb <= 0 && cRuleIndex < nextRules.Length - 1) {
                 cRuleIndex += 1;
-                // Reads the next rule as soon as one is used up, so float rounding on the last
-                // rule can index past the end.
                 currentProb = nextRules[cRuleIndex].probability;
             }
         }

@@ -50,7 +50,7 @@ public class Spikes : MonoBehaviour
             up = !up;
             audioSource.PlayOneShot(up ? soundSpikesUp : soundSpikesDown);
             stayCounter = 0;
-            dmgCollider.enabled = up;
+            dmgCollider.enabled = up && !deactivated;
             if(deactivated)
             {
                 // After deactivation the next raise holds for a million seconds, which leaves the

@@ -108,9 +108,8 @@ public class WorldGeneratorRule : MonoBehaviour
             arr[i] = currentRule;
             currProb -= 0.01f;
 
-            // Float steps of 0.01 can end a rule a slot early or late. After the last slot,
-            // advancing can read past the array when weights do not fill it exactly.
-            if (currProb <= 0f)
+            // Float steps of 0.01 can end a rule a slot early or late.
+            if (currProb <= 0f && currentRule < _nextRules.Length - 1)
             {
                 currentRule++;
                 currProb = _nextRules[currentRule].probability;

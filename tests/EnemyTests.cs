@@ -234,11 +234,13 @@ public class EnemyTests
         Assert.Equal(-0.0625f, button.transform.localPosition.y);
         Assert.True(fire.damageCollider.enabled && fire.lights[0].activeSelf && fire.GetComponent<AudioSource>().isPlaying);
         Assert.True(target == null);
-        Assert.True(Until(() => sp.transform.localPosition.y == 0 && spikes.dmgCollider.enabled, 4));
+        Assert.True(Until(() => sp.transform.localPosition.y == 0, 4));
+        health = Scene.player.health;
+        Walk(s);
         EngineLoop.RunSeconds(4);
         Assert.Equal(0, sp.transform.localPosition.y);
-
-        Walk(s);
+        Assert.False(spikes.dmgCollider.enabled);
+        Assert.Equal(health, Scene.player.health);
         Assert.False(fire.damageCollider.enabled || fire.GetComponent<AudioSource>().isPlaying);
         Assert.Equal(0, Debug.errorCount);
     }

@@ -21,6 +21,7 @@ public class RuleTests
             new RoomGeneratorRule.RoomGenRule { ruleName = "hall", nextRules = new NextRule[0] },
             new RoomGeneratorRule.RoomGenRule { ruleName = "room", nextRules = new NextRule[0] },
             new RoomGeneratorRule.RoomGenRule { ruleName = "boss", nextRules = new NextRule[0] },
+            new RoomGeneratorRule.RoomGenRule { ruleName = "light", nextRules = new[] { Next("hall", 0.2f, false), Next("room", 0.2f, false) } },
         };
         return rules;
     }
@@ -38,6 +39,10 @@ public class RuleTests
         Assert.All(Enumerable.Range(0, 50), _ => Assert.Equal("boss", rules.GetRandomNextRuleOf("start", true).ruleName));
         Assert.Null(rules.GetRandomNextRuleOf("hall", false));
         Assert.Null(rules.GetRule("missing"));
+        // Rounding that runs the last weight out early keeps drawing it.
+        var light = Enumerable.Range(0, 200).Select(_ => rules.GetRandomNextRuleOf("light", false).ruleName).ToList();
+        Assert.Contains("hall", light);
+        Assert.Contains("room", light);
     }
 
 #pragma warning disable CS0612
@@ -49,12 +54,13 @@ public class RuleTests
         rules.ruleset = new[]
         {
             new WorldGeneratorRule.WorldGenRule { ruleName = "start", nextRules = new[] { Next("a", 0.5f, false), Next("b", 0.5f, true) } },
-            new WorldGeneratorRule.WorldGenRule { ruleName = "a", nextRules = new[] { Next("b", 1f, false) } },
+            new WorldGeneratorRule.WorldGenRule { ruleName = "a", nextRules = new[] { Next("b", 0.25f, false) } },
             new WorldGeneratorRule.WorldGenRule { ruleName = "b", nextRules = new NextRule[0] },
         };
         Assert.Equal("start", rules.GetInitRule().ruleName);
         Assert.All(Enumerable.Range(0, 50), _ => Assert.Equal("b", rules.GetRandomNextRuleOf("start", true).ruleName));
         Assert.All(Enumerable.Range(0, 50), _ => Assert.Equal("a", rules.GetRandomNextRuleOf("start", false).ruleName));
+        Assert.All(Enumerable.Range(0, 50), _ => Assert.Equal("b", rules.GetRandomNextRuleOf("a", false).ruleName));
         Assert.Null(rules.GetRandomNextRuleOf("a", true));
         Assert.Null(rules.GetRandomNextRuleOf("b", false));
     }
