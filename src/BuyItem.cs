@@ -71,8 +71,8 @@ public class BuyItem : MonoBehaviour
 
 	private void ContrEvents_TriggerPressed(object sender, ControllerInteractionEventArgs e)
 	{
-		// Cash is checked again because it may have changed since the touch.
-		if(GameHandler.instance.playerLiving.currentCash >= _spawnedItem.priceInShop)
+		// Cash is checked again because it may have changed since the touch; a sold item is not sold again.
+		if(_spawnedItem.currentlyInShop && GameHandler.instance.playerLiving.currentCash >= _spawnedItem.priceInShop)
 		{
 			_interactableObj.isGrabbable = true;
 			_interactableObj.isUsable = true;
@@ -83,7 +83,6 @@ public class BuyItem : MonoBehaviour
 
 			GameHandler.instance.ShowItemHightlightInfo(true, e.controllerReference.actual, _spawnedItem);
 
-			// Disabling stops further trigger handling for this stand after the sale.
 			this.enabled = false;
 		}
 	}

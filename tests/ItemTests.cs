@@ -457,6 +457,8 @@ public class ItemTests
         Assert.False(item.currentlyInShop || Scene.shopStand.enabled);
         Assert.True(Io(item).isGrabbable && Io(item).isUsable);
         Assert.Equal(RigidbodyConstraints.None, item.GetComponent<Rigidbody>().constraints);
+        Buy(price + 2);
+        Assert.Equal(price + 2, Scene.player.currentCash);
         Assert.Equal(0, Debug.errorCount);
     }
 
