@@ -262,7 +262,7 @@ public class LivingBase : MonoBehaviour
 
     public float DoHit(GameObject source, int dmg)
     {
-        return DoHit(source, dmg, ATTACKTYPE.UNDEFINED, Vector3.zero);
+        return DoHit(source, dmg, ATTACKTYPE.UNDEFINED, transform.position);
     }
 
     /// <summary>

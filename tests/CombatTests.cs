@@ -130,7 +130,9 @@ public class CombatTests
         Assert.True(enemy.GetComponent<Rigidbody>().velocity == new Vector3(0, 4, 4));
         Assert.Equal("13", Object.FindObjectOfType<HitSplash>().GetComponent<TextMeshPro>().text);
         Assert.Equal(Color.red, enemy.GetComponent<MeshRenderer>().material.GetColor("_EmissionColor"));
-        Assert.Equal(8, Object.FindObjectsOfType<ParticleSystem>().Single(p => p.name == "ImpactFlesh(Clone)").emitted);
+        ParticleSystem impact = Object.FindObjectsOfType<ParticleSystem>().Single(p => p.name == "ImpactFlesh(Clone)");
+        Assert.Equal(8, impact.emitted);
+        Assert.True(Vector3.Distance(enemy.transform.position, impact.transform.position) < 0.5f);
         Assert.Contains(AudioSource.played, c => c.name == "ImpactFlesh");
         Assert.Equal(1f, VRTK_ControllerHaptics.lastPulse[Scene.rightController.gameObject]);
 
