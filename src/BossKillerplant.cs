@@ -121,10 +121,8 @@ public class BossKillerplant : EnemyBase
 
         if (!invincible)
         {
-            // Vector3.Angle returns only 0 to 180 degrees, so the yaw cannot tell left from right
-            // of the forward axis.
-            var angle = Vector3.Angle(Vector3.forward, transform.position - GameHandler.instance.playerLiving.transform.position);
-            this.transform.rotation = Quaternion.Euler(0f, angle, 0f);
+            var toPlayer = GameHandler.instance.playerLiving.transform.position - transform.position;
+            this.transform.rotation = Quaternion.LookRotation(new Vector3(toPlayer.x, 0f, toPlayer.z));
         }
     }
 

@@ -158,6 +158,10 @@ public class EnemyTests
 
         EngineLoop.RunSeconds(1.2f);
         Assert.Equal(Vector3.one, plant.transform.localScale);
+        Assert.True(Vector3.Dot(plant.transform.forward, -Vector3.forward) > 0.99f);
+        Walk(s + new Vector3(-8, 0, 8));
+        Assert.True(Vector3.Dot(plant.transform.forward, -Vector3.right) > 0.99f);
+        Walk(s);
         Assert.True(Until(() => head.spitParticles.isPlaying, 3.5f));
         EngineLoop.RunSeconds(1.5f);
         Assert.Equal(3, Count("Spit"));
