@@ -26,6 +26,7 @@ public abstract class GetSuckedInByPlayer : MonoBehaviour
     IEnumerator MoveTowardsPlayer()
     {
         rigidb.useGravity = false;
+        rotateWhenIdle.enabled = false;
         // The target is fixed at start, 0.7 m below the headset, and a moving player is not
         // followed.
         var desiredPos = GameHandler.instance.playerHeadset.position + new Vector3(0, -0.7f, 0);

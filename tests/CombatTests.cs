@@ -266,7 +266,6 @@ public class CombatTests
         pickup.isTrigger = true;
         pickup.radius = 1.5f;
         coin.AddComponent<Coin>().coinAmount = 2;
-        coin.GetComponent<RotateWhenIdle>().shouldMoveUpDown = false;
         coin.GetComponent<Rigidbody>().drag = 2;
 
         EnemyBase enemy = Enemy<EnemyBase>(Scene.player.transform.position + new Vector3(0, 0.5f, 1), 5);
