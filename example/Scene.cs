@@ -342,27 +342,29 @@ public static class Scene
         // The turn mode changes what the angle entry shows.
         settingsItems[3].refreshOnSelfUpdate = new[] { settingsItems[4] };
 
-        // Two upgrade orbs bought with ancient coins, the second unlocked by the first.
-        upgradeOrbs = new UpgradeOrb[2];
+        // An upgrade orb for each progress item, bought with ancient coins, each unlocked by the one before.
+        upgradeOrbs = new UpgradeOrb[gh.progressHandler.progressItems.Length];
         for (int i = 0; i < upgradeOrbs.Length; i++)
         {
+            ProgressHandler.ProgressItem progress = gh.progressHandler.progressItems[i];
             GameObject go = Obj("UpgradeOrb" + i, home, new Vector3(-2 + 1.5f * i, 1.2f, 5));
             Add<SphereCollider>(go).radius = 0.2f;
             Add<VRTK_InteractableObject>(go).isUsable = true;
             GameObject bg = Obj("Background", go.transform, Vector3.zero);
             Add<SpriteRenderer>(bg).sprite = new Sprite { name = "OrbUnlocked" };
-            Add<SpriteRenderer>(Obj("Item", bg.transform, Vector3.zero));
+            Add<SpriteRenderer>(Obj("Item", bg.transform, Vector3.zero)).sprite = progress.icon;
             UpgradeOrb orb = upgradeOrbs[i] = Add<UpgradeOrb>(go);
             orb.predecessor = i > 0 ? upgradeOrbs[i - 1] : null;
-            orb.price = 2 + 2 * i;
+            orb.price = progress.price;
+            orb.progressIdentifier = progress.identifer;
             orb.textColorLocked = Color.gray;
             orb.textColorUnlocked = Color.white;
             orb.textColorBought = Color.yellow;
             orb.lockedBGSprite = new Sprite { name = "OrbLocked" };
             orb.unlockedBGSprite = bg.GetComponent<SpriteRenderer>().sprite;
             orb.boughtBGSprite = new Sprite { name = "OrbBought" };
-            orb.textTitle = OrbText("Title", go.transform, "Orb " + (i + 1));
-            orb.textDesc = OrbText("Description", go.transform, "Costs " + orb.price + " ancient coins");
+            orb.textTitle = OrbText("Title", go.transform, progress.name);
+            orb.textDesc = OrbText("Description", go.transform, progress.desc + ", " + orb.price + " ancient coins");
         }
     }
 

@@ -15,6 +15,8 @@ public class UpgradeOrb : MonoBehaviour
     public Color textColorLocked, textColorUnlocked, textColorBought;
 
     public int price;
+    //the identifier of the ProgressItem this orb sells
+    public string progressIdentifier;
     public TextMesh textTitle;
     public TextMesh textDesc;
 
@@ -128,6 +130,7 @@ public class UpgradeOrb : MonoBehaviour
     void BuyUpgrade()
     {
         bought = true;
+        GameHandler.instance.progressHandler.GetProgressItem(progressIdentifier).bought = true;
         UpdateLockStatus();
 
         // Only the direct successor changes state. Orbs further along stay locked until their own

@@ -463,26 +463,29 @@ public class ItemTests
     }
 
     [Fact]
-    public void UpgradeOrbIsBoughtWithAncientCoinsOnceUnlockedAndUnlocksTheNext()
+    public void UpgradeOrbSellsItsProgressForAncientCoinsOnceUnlockedAndTheNextRunHasIt()
     {
-        Begin();
+        GameHandler gh = Begin();
         UpgradeOrb first = Scene.upgradeOrbs[0], second = Scene.upgradeOrbs[1];
         Assert.Equal(("Locked", ""), (second.textTitle.text, second.textDesc.text));
-        Scene.player.globalAncientCoins = 5;
+        Scene.player.globalAncientCoins = 9;
+        Use(first);
+        Scene.player.globalAncientCoins = 14;
         Use(second);
-        Assert.False(second.bought);
+        Assert.False(first.bought || second.bought);
         Use(first);
         Use(first);
-        Assert.True(first.bought);
-        Assert.Equal(3, Scene.player.globalAncientCoins);
+        Assert.True(first.bought && gh.progressHandler.GetProgressItem("EXPLORERHEART").bought);
+        Assert.Equal(4, Scene.player.globalAncientCoins);
         Assert.Equal("OrbBought", first.transform.GetChild(0).GetComponent<SpriteRenderer>().sprite.name);
-        Assert.Equal(("Orb 2", "OrbUnlocked"), (second.textTitle.text, second.transform.GetChild(0).GetComponent<SpriteRenderer>().sprite.name));
+        Assert.Equal(("Explorer's Wrath", "OrbUnlocked"), (second.textTitle.text, second.transform.GetChild(0).GetComponent<SpriteRenderer>().sprite.name));
         Use(second);
-        Assert.False(second.bought);
-        Scene.player.globalAncientCoins = 4;
-        Use(second);
-        Assert.True(second.bought);
-        Assert.Equal(0, Scene.player.globalAncientCoins);
+        Assert.False(second.bought || gh.progressHandler.GetProgressItem("EXPLORERWRATH").bought);
+
+        Vector3 step = Scene.generateDungeon.transform.position - Scene.headset.position;
+        Scene.cameraRig.position += new Vector3(step.x, 0, step.z);
+        EngineLoop.RunSeconds(1.5f);
+        Assert.Equal((8, 8, 0), (Scene.player.maxHealth, Scene.player.health, Scene.player.meeleDamage));
         Assert.Equal(0, Debug.errorCount);
     }
 
