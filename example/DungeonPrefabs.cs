@@ -39,6 +39,7 @@ public static class DungeonPrefabs
         living.showHitSplashs = true;
         AIFlyToPlayer ai = Add<AIFlyToPlayer>(bat);
         ai.moveSpeed = 1.5f;
+        ai.rotationSpeed = 4;
         ai.flappingSoundInterval = 0.5f;
         ai.occlusionMask = LayerMask.GetMask("Static");
         Add<Rigidbody>(bat).useGravity = false;

@@ -14,7 +14,7 @@ using VRTK;
 
 public static class Scene
 {
-    // What a run or a test drives: the rig, the headset, the controllers and the objects of the home base.
+    // What a run or a test drives: the rig, the headset, the controllers, the end-run button and the objects of the home base.
     public static GameHandler gameHandler;
     public static Transform prefabRoot;
     public static Transform cameraRig;
@@ -24,11 +24,11 @@ public static class Scene
     public static HandBase leftHand;
     public static HandBase rightHand;
     public static PlayerLiving player;
+    public static ButtonEndRun endRunButton;
     public static GameObject homeBase;
     public static Transform startPosition;
     public static InteractGenerateDungeon generateDungeon;
     public static BuyItem shopStand;
-    public static ButtonEndRun endRunButton;
     public static Settings settings;
     public static SettingsItem[] settingsItems;
     public static UpgradeOrb[] upgradeOrbs;
@@ -99,6 +99,13 @@ public static class Scene
         gh.navMeshSurface = Add<NavMeshSurface>(world);
         DungeonPrefabs.Build(prefabRoot, worldGenerator);
 
+        // The void, a good way below where dungeons are built: whatever falls off ends in it.
+        GameObject voidObj = Obj("Void", root, new Vector3(0, -50, 0));
+        BoxCollider voidBox = Add<BoxCollider>(voidObj);
+        voidBox.isTrigger = true;
+        voidBox.size = new Vector3(4000, 10, 4000);
+        Add<VoidClearer>(voidObj);
+
         // The SDK tells ControllerDependency which controllers are in use (Vive wands switch the touchpad buttons).
         ControllerDependency dependency = Add<ControllerDependency>(Obj("ControllerDependency", root, Vector3.zero));
         var onVive = new ControllerDependency.Dependency { controllerType = SDK_BaseController.ControllerType.SteamVR_ViveWand, onThisController = new UnityEvent() };
@@ -110,7 +117,8 @@ public static class Scene
         return gh;
     }
 
-    // The tracked rig: headset, controllers with their hands, grab and inventory toucher, and the player's body.
+    // The tracked rig: headset, controllers with their hands, grab and inventory toucher, and the player's body
+    // from the floor up to the headset.
     static void BuildRig(Transform root, GameHandler gh)
     {
         GameObject rig = Obj("[CameraRig]", root, Vector3.zero, "CameraRig");
@@ -131,7 +139,8 @@ public static class Scene
         GameObject body = Obj("PlayerCollisionObject", root, new Vector3(0, 0.8f, 0), "PlayerCollisionObject");
         BoxCollider box = Add<BoxCollider>(body);
         box.isTrigger = true;
-        box.size = new Vector3(0.4f, 1.6f, 0.4f);
+        box.center = new Vector3(0, 0.05f, 0);
+        box.size = new Vector3(0.4f, 1.7f, 0.4f);
         Add<Rigidbody>(body).isKinematic = true;
         player = gh.playerLiving = Add<PlayerLiving>(body);
         player.maxHealth = player.health = 6;
@@ -264,7 +273,7 @@ public static class Scene
         inventory.slots = new Slot[4];
         for (int i = 0; i < inventory.slots.Length; i++)
         {
-            GameObject go = Obj("Slot" + i, inv.transform, new Vector3(-0.3f + 0.2f * i, 0, 0.4f));
+            GameObject go = Obj("Slot" + i, inv.transform, new Vector3(-0.3f + 0.2f * i, 0, -0.4f));
             Add<MeshFilter>(go);
             Add<MeshRenderer>(go).sharedMaterial = new Material { name = "Slot" };
             BoxCollider box = Add<BoxCollider>(go);
@@ -274,7 +283,14 @@ public static class Scene
             slot.slotID = i;
             slot.highlightColor = Color.white;
         }
-        Add<QuickInventory>(Obj("QuickInventory", root, Vector3.zero));
+        GameObject quick = Obj("QuickInventory", root, Vector3.zero);
+        Add<QuickInventory>(quick);
+
+        // The end-run button rides on the quick menu, the one menu the player carries into the dungeon.
+        GameObject button = Obj("ButtonEndRun", quick.transform, Vector3.zero);
+        Add<BoxCollider>(button).size = Vector3.one * 0.06f;
+        Add<VRTK_InteractableObject>(button).isUsable = true;
+        endRunButton = Add<ButtonEndRun>(button);
     }
 
     // The locomotion objects and components that Settings switches (VRTK's side, settings only).
@@ -295,8 +311,8 @@ public static class Scene
         tunnelOwner = headset.gameObject;
     }
 
-    // The home base, away from where dungeons are built: floor, start position, dungeon portal, shop, end-run
-    // button and the settings board.
+    // The home base, away from where dungeons are built: floor, start position, dungeon portal, shop and the
+    // settings board.
     static void BuildHomeBase(Transform root, GameHandler gh)
     {
         homeBase = gh.homeBaseObject = Obj("HomeBase", root, new Vector3(0, 0, -1000));
@@ -321,11 +337,6 @@ public static class Scene
         standBox.size = Vector3.one * 0.3f;
         shopStand = Add<BuyItem>(stand);
         shopStand.priceOfItem = Add<TextMesh>(Obj("Price", stand.transform, new Vector3(0, -0.3f, 0)));
-
-        GameObject button = Obj("ButtonEndRun", home, new Vector3(-3, 1, 0));
-        Add<BoxCollider>(button).size = Vector3.one * 0.2f;
-        Add<VRTK_InteractableObject>(button).isUsable = true;
-        endRunButton = Add<ButtonEndRun>(button);
 
         string[] ids = { "movement_controller", "movement_type", "visual_ambientocclusion", "movement_turnmode", "movement_snapturnangle", "movement_comfortvignette" };
         settingsItems = new SettingsItem[ids.Length];

@@ -183,8 +183,8 @@ public class CombatTests
         Assert.Equal(7, enemy.health);
         staff.GetComponent<VRTK_InteractableObject>().Unuse(Scene.rightController.gameObject);
 
-        Transform body = Scene.player.transform;
-        BulletBase shot = Object.Instantiate(prefab.gameObject, body.position + new Vector3(0, 0, 1), Quaternion.identity).GetComponent<BulletBase>();
+        // Enemies aim at the head.
+        BulletBase shot = Object.Instantiate(prefab.gameObject, Scene.headset.position + new Vector3(0, 0, 1), Quaternion.identity).GetComponent<BulletBase>();
         shot.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, -10);
         EngineLoop.RunSeconds(0.2f);
         Assert.Equal(5, Scene.player.health);

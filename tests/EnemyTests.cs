@@ -112,6 +112,11 @@ public class EnemyTests
 
         Assert.True(Until(() => bat == null, 10));
         Assert.Equal(5, Scene.player.health);
+        // Past the hit cooldown, one that comes up beside the still player, flying past the head, turns onto it too.
+        EngineLoop.RunSeconds(Scene.player.hitCooldown);
+        bat = Object.Instantiate(Scene.prefabRoot.Find("Bat").gameObject, s + new Vector3(1, -1, 0), Quaternion.identity);
+        Assert.True(Until(() => bat == null, 5));
+        Assert.Equal(4, Scene.player.health);
         Assert.Equal(0, Debug.errorCount);
     }
 

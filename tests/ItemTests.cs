@@ -370,6 +370,7 @@ public class ItemTests
         Scene.rightController.PressButtonTwo();
         Assert.Equal(Scene.headset.position, inv.transform.position);
         Assert.Equal(270, inv.transform.eulerAngles.y, 3);
+        Assert.All(inv.slots, s => Assert.True(Vector3.Dot(s.transform.position - Scene.headset.position, Scene.headset.forward) > 0.3f));
         Assert.True(inv.animo.GetBool("opened"));
         inv.SendMessage("EnableBaseInteract");
 

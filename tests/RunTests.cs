@@ -171,6 +171,13 @@ public class RunTests
         Scene.rightController.PressButtonTwo();
         Assert.True(gh.inventory.animo.GetBool("opened"));
 
+        // The button rides on the quick menu, which pops up when the left controller is looked at.
+        Transform left = Scene.leftController.transform, quick = Object.FindObjectOfType<QuickInventory>().transform;
+        left.rotation = Quaternion.LookRotation(left.position - Scene.headset.position) * Quaternion.Inverse(quick.localRotation);
+        EngineLoop.RunSeconds(0.5f);
+        Assert.True(Scene.endRunButton.gameObject.activeInHierarchy);
+        Assert.Same(Scene.leftController, Scene.endRunButton.GetComponentInParent<VRTK_ControllerEvents>());
+        Assert.Equal(Vector3.one, quick.localScale);
         Scene.endRunButton.GetComponent<VRTK_InteractableObject>().Use(Scene.rightController.gameObject);
         EngineLoop.RunFrames(2);
         Assert.True(WorldCleared(gh) && stored == null && !gh.inventory.animo.GetBool("opened"));
@@ -183,20 +190,18 @@ public class RunTests
     public void DyingOrFallingIntoTheVoidEndsTheRunAndTheVoidDestroysAnythingElse()
     {
         GameHandler gh = Play();
-        // Deep enough for the body, not for the hands.
-        GameObject voidObj = Obj("Void", null, new Vector3(0, -32, 0));
-        voidObj.AddComponent<BoxCollider>().isTrigger = true;
-        voidObj.GetComponent<BoxCollider>().size = new Vector3(200, 2, 200);
-        voidObj.AddComponent<VoidClearer>();
+        Bounds below = Object.FindObjectOfType<VoidClearer>().GetComponent<Collider>().bounds;
         foreach (bool byVoid in new[] { true, false })
         {
             EnterPortal();
+            Vector3 far = Util.GetAllRooms().Select(r => r.transform.position).OrderBy(p => p.sqrMagnitude).Last();
             Scene.player.currentCash = 5;
-            GameObject rock = Obj("Rock", null, new Vector3(5, -32, 5));
+            GameObject rock = Obj("Rock", null, below.center + new Vector3(5, 0, 5));
             rock.AddComponent<BoxCollider>();
             rock.AddComponent<Rigidbody>().useGravity = false;
             if (byVoid)
-                Scene.cameraRig.position = new Vector3(0, -31.5f, 0);
+                // Under the room farthest out, deep enough for the body, not for the hands.
+                Scene.cameraRig.position = new Vector3(far.x, below.max.y - 1, far.z);
             else
                 Scene.player.DoHit(null, 6, ATTACKTYPE.UNDEFINED, Vector3.zero);
             EngineLoop.RunFrames(4);
