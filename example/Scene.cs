@@ -110,11 +110,13 @@ public static class Scene
         return gh;
     }
 
-    // The tracked rig: headset, controllers with their hands, grab and inventory toucher, and the player's body.
+    // The tracked rig with its body physics: headset, controllers with their hands, grab and inventory toucher, and the
+    // player's body.
     static void BuildRig(Transform root, GameHandler gh)
     {
         GameObject rig = Obj("[CameraRig]", root, Vector3.zero, "CameraRig");
         cameraRig = rig.transform;
+        Add<VRTK_BodyPhysics>(rig);
         GameObject eye = Obj("Camera (eye)", cameraRig, new Vector3(0, 1.7f, 0), "MainCamera");
         Add<Camera>(eye);
         headset = eye.transform;

@@ -29,10 +29,10 @@ public class CombatTests
         return living;
     }
 
-    static void Hold(BaseInteract item, VRTK_ControllerEvents controller)
+    // The item is laid in the hand's reach; a frame later the hand grabs it.
+    static void Grab(BaseInteract item, VRTK_ControllerEvents controller)
     {
-        item.transform.SetParent(controller.transform, false);
-        item.transform.localPosition = Vector3.zero;
+        item.transform.position = controller.transform.position;
         EngineLoop.RunFrames(1);
         Assert.True(item.GetComponent<VRTK_InteractableObject>().Grab(controller.gameObject));
     }
@@ -55,7 +55,7 @@ public class CombatTests
         GameObject go = Obj("Staff", Vector3.zero, "PlayerWeapon");
         go.SetActive(false);
         go.AddComponent<VRTK_InteractableObject>().isGrabbable = go.GetComponent<VRTK_InteractableObject>().isUsable = true;
-        go.AddComponent<Rigidbody>().isKinematic = true;
+        go.AddComponent<Rigidbody>();
         BoxCollider root = go.AddComponent<BoxCollider>();
         root.isTrigger = true;
         root.size = new Vector3(0.05f, 1, 0.05f);
@@ -82,7 +82,7 @@ public class CombatTests
         GameObject go = Obj("Bow", Vector3.zero);
         go.SetActive(false);
         go.AddComponent<VRTK_InteractableObject>().isGrabbable = true;
-        go.AddComponent<Rigidbody>().isKinematic = true;
+        go.AddComponent<Rigidbody>();
         go.AddComponent<Animator>();
         go.AddComponent<ConfigurableJoint>();
         BoxCollider grip = go.AddComponent<BoxCollider>();
@@ -135,7 +135,7 @@ public class CombatTests
         Assert.Equal(1f, VRTK_ControllerHaptics.lastPulse[Scene.rightController.gameObject]);
 
         StaffBase staff = Staff(Bullet());
-        Hold(staff, Scene.leftController);
+        Grab(staff, Scene.leftController);
         HumanBase human = Enemy<HumanBase>(staff.transform.position + new Vector3(0, 0, 0.3f), 5);
         Animator animator = human.gameObject.AddComponent<Animator>();
         GameObject blade = Obj("EnemySword", human.transform.position, "Untagged", human.transform);
@@ -164,7 +164,7 @@ public class CombatTests
         StaffBase staff = Staff(prefab);
         staff.extraRangeDamage = 1;
         Scene.player.rangeDamage = 2;
-        Hold(staff, Scene.rightController);
+        Grab(staff, Scene.rightController);
         Vector3 tip = staff.tipVelocity.transform.position;
         EnemyBase enemy = Enemy<EnemyBase>(tip + new Vector3(1, 2, 0), 10);
         EngineLoop.RunFrames(1);
@@ -196,7 +196,7 @@ public class CombatTests
     {
         Start();
         BowBase bow = Bow(ArrowPrefab());
-        Hold(bow, Scene.rightController);
+        Grab(bow, Scene.rightController);
         Vector3 at = bow.transform.position;
         EnemyBase enemy = Enemy<EnemyBase>(at + new Vector3(0, 0, 3), 40);
         GameObject head = Obj("Head", at + new Vector3(0, 0, 2.7f), "Untagged", enemy.transform);
@@ -366,7 +366,7 @@ public class CombatTests
         GameObject go = Obj("Sword", Vector3.zero);
         go.SetActive(false);
         go.AddComponent<VRTK_InteractableObject>().isGrabbable = true;
-        go.AddComponent<Rigidbody>().isKinematic = true;
+        go.AddComponent<Rigidbody>();
         BoxCollider blade = go.AddComponent<BoxCollider>();
         blade.isTrigger = true;
         blade.size = new Vector3(0.05f, 0.05f, 0.8f);
@@ -381,7 +381,7 @@ public class CombatTests
         sword.effectChance = 1;
         sword.effectDamage = 2;
         go.SetActive(true);
-        Hold(sword, Scene.rightController);
+        Grab(sword, Scene.rightController);
         Transform controller = Scene.rightController.transform;
         EnemyBase enemy = Enemy<EnemyBase>(controller.position + new Vector3(0, 0, 1.3f), 30);
         enemy.fireEffect = Scene.player.fireEffect;
@@ -515,6 +515,52 @@ public class CombatTests
         Assert.Equal(20, e.health);
         Assert.Null(GameObject.Find("Arm(Clone)").transform.parent);
         Assert.NotNull(e.transform.Find("PlayerFire(Clone)"));
+        Assert.Equal(0, Debug.errorCount);
+    }
+
+    [Fact]
+    public void AStaffPutBackInTheHandGoesWithItAndIsThrownWithItsSpeed()
+    {
+        Start();
+        StaffBase staff = Staff(Bullet());
+        Rigidbody body = staff.GetComponent<Rigidbody>();
+        Transform hand = Scene.leftController.transform;
+        EngineLoop.RunFrames(1);
+        staff.StartEquipBackInHandAfterInventoryClose(hand.gameObject);
+        EngineLoop.RunFrames(3);
+        Assert.Same(staff, GameHandler.instance.itemInLeftController);
+        Assert.True(body.isKinematic);
+        hand.position += new Vector3(0, 0, 0.1f);
+        EngineLoop.RunFrames(1);
+        Assert.True(staff.transform.position == hand.position);
+        staff.GetComponent<VRTK_InteractableObject>().Ungrab(hand.gameObject);
+        Assert.Null(staff.transform.parent);
+        Assert.False(body.isKinematic);
+        Assert.Equal(6, body.velocity.z, 2);
+        EngineLoop.RunSeconds(0.1f);
+        Assert.InRange(staff.transform.position.z - hand.position.z, 0.55f, 0.65f);
+        Assert.Equal(0, Debug.errorCount);
+    }
+
+    [Fact]
+    public void AnArrowStuckInAMovingEnemyMovesAndTurnsWithIt()
+    {
+        Start();
+        EnemyBase e = Enemy<EnemyBase>(new Vector3(20, 1, 0), 30);
+        EngineLoop.RunFrames(1);
+        Shoot(ArrowPrefab(), e.gameObject, 5);
+        Assert.Equal(25, e.health);
+        Transform arrow = Object.FindObjectOfType<Arrow>().transform;
+        Vector3 offset = Quaternion.Inverse(e.transform.rotation) * (arrow.position - e.transform.position);
+        Quaternion turn = Quaternion.Inverse(e.transform.rotation) * arrow.rotation;
+        Rigidbody body = e.GetComponent<Rigidbody>();
+        body.mass = 20;
+        body.velocity = new Vector3(2, 0, 0);
+        body.angularVelocity = new Vector3(0, Mathf.PI, 0);
+        EngineLoop.RunSeconds(0.5f);
+        Assert.InRange(e.transform.position.x, 20.8f, 21.2f);
+        Assert.InRange(Vector3.Distance(e.transform.position + e.transform.rotation * offset, arrow.position), 0, 0.01f);
+        Assert.InRange(Vector3.Angle(e.transform.rotation * turn * Vector3.forward, arrow.forward), 0, 1);
         Assert.Equal(0, Debug.errorCount);
     }
 }

@@ -83,12 +83,11 @@ public class ItemTests
         Assert.Equal("BackgroundCOMMON", info.bg.sprite.name);
 
         Io(apple).Grab(R);
-        apple.GetComponent<Rigidbody>().isKinematic = true;
         EngineLoop.RunSeconds(0.3f);
         Assert.Equal(Vector3.zero, info.transform.localScale);
         Assert.Equal(3, Scene.player.health);
 
-        apple.transform.position = head + new Vector3(0, -0.1f, 0.1f);
+        R.transform.position = head + new Vector3(0, -0.1f, 0.1f);
         EngineLoop.RunFrames(2);
         Assert.Equal(5, Scene.player.health);
         Assert.True(apple == null);
@@ -131,7 +130,6 @@ public class ItemTests
         SphereCollider cork = heal.cork.GetComponent<SphereCollider>();
         Assert.False(cork.enabled);
         Io(heal).Grab(R);
-        heal.GetComponent<Rigidbody>().isKinematic = true;
         Assert.True(cork.enabled && heal.GetComponent<MeshCollider>().isTrigger);
         Assert.False(heal.GetComponent<BoxCollider>().enabled || heal.GetComponent<KillOnCollide>().enabled);
 
@@ -142,7 +140,7 @@ public class ItemTests
         Assert.False(heal.particles.emission.enabled);
         Assert.Equal(0.45f, heal.fillerRenderer.material.GetFloat("_FillAmount"));
 
-        heal.transform.rotation = Quaternion.Euler(180, 0, 0);
+        R.transform.rotation = Quaternion.Euler(180, 0, 0);
         EngineLoop.RunSeconds(0.5f);
         Assert.True(heal.particles.emission.enabled);
         Assert.InRange(heal.fillerRenderer.material.GetFloat("_FillAmount"), 0.5f, 0.53f);
@@ -159,6 +157,7 @@ public class ItemTests
         target.poisonEffect = Scene.player.poisonEffect;
         ItemPotion poison = Spawn<ItemPotion>(Potion(ItemPotion.POTIONTYPE.POISON).gameObject, head + new Vector3(5, -0.7f, 0));
         EngineLoop.RunFrames(1);
+        R.transform.position = poison.transform.position;
         Io(poison).Grab(R);
         Io(poison).Ungrab(R);
         EngineLoop.RunSeconds(1f);
@@ -167,6 +166,22 @@ public class ItemTests
         Assert.Same(poison.cloudMaterial, cloud.sharedMaterial);
         Assert.NotNull(target.transform.Find("PlayerPoison(Clone)"));
         Assert.Null(Scene.player.transform.Find("PlayerPoison(Clone)"));
+        Assert.Equal(0, Debug.errorCount);
+    }
+
+    [Fact]
+    public void AKeyLetGoOfOverTheFloorLandsRightBelowTheHand()
+    {
+        Begin();
+        Vector3 hand = R.transform.position;
+        ItemKey key = Spawn<ItemKey>(Item<ItemKey>("Key").gameObject, hand);
+        // On its edge: thinner across than it is tall.
+        key.GetComponent<BoxCollider>().size = new Vector3(0.06f, 0.02f, 0.01f);
+        EngineLoop.RunFrames(1);
+        Io(key).Grab(R);
+        Io(key).Ungrab(R);
+        EngineLoop.RunSeconds(1);
+        Assert.InRange(Vector3.Distance(new Vector3(hand.x, 0.01f, hand.z), key.transform.position), 0, 0.01f);
         Assert.Equal(0, Debug.errorCount);
     }
 
@@ -375,12 +390,10 @@ public class ItemTests
 
         ItemUpgrade crystal = Spawn<ItemUpgrade>(Prefab("HeartCrystal"), Scene.headset.position + new Vector3(0, -0.5f, 0.5f));
         Io(crystal).Grab(R);
-        crystal.GetComponent<Rigidbody>().isKinematic = true;
-        crystal.transform.position = slot.transform.position;
+        R.transform.position = slot.transform.position;
         EngineLoop.RunFrames(2);
         Assert.Equal(Color.white, slot.GetComponent<MeshRenderer>().material.GetColor("_EmissionColor"));
         Io(crystal).Ungrab(R);
-        crystal.GetComponent<Rigidbody>().isKinematic = false;
         Assert.Same(crystal.gameObject, slot.objInSlot);
         Assert.True(crystal.GetComponent<BoxCollider>().isTrigger);
         Quaternion before = crystal.transform.rotation;
@@ -401,7 +414,7 @@ public class ItemTests
 
         foreach (Vector3 to in new[] { Scene.headset.position + Vector3.up, slot.transform.position })
         {
-            crystal.transform.position = to;
+            R.transform.position = to;
             EngineLoop.RunFrames(2);
         }
         Io(crystal).Ungrab(R);

@@ -80,7 +80,7 @@ public class RunTests
         EngineLoop.RunSeconds(1.1f);
         Assert.True(stored == null && !Scene.homeBase.activeSelf);
         Assert.Equal((0, 8, 8), (Scene.player.currentCash, Scene.player.maxHealth, Scene.player.health));
-        Near(new Vector3(0, 0.8f, 0), Scene.cameraRig.position);
+        Near(Vector3.zero, Scene.cameraRig.position);
         Assert.Equal(("Overgrown Dungeon", "Floor 1", true), (gh.onScreenInfos.txtTitle.text, gh.onScreenInfos.txtSubtitle.text, gh.onScreenInfos.txtTitle.enabled));
         int[,] map = wg.GetMap();
         Assert.True(gh.minimap.gameObject.activeSelf);
@@ -129,6 +129,19 @@ public class RunTests
         Assert.All(rooms, r => Assert.True(r.GetComponentsInChildren<Door>().Length < 4 && r.GetComponentsInChildren<Door>().All(d => d.noCorridorWallObj.activeSelf)));
         Transform[] torches = wg.GetComponentsInChildren<Transform>().Where(t => t.CompareTag("DungeonTorch")).ToArray();
         Assert.All(torches, a => Assert.All(torches, b => Assert.True(a == b || Vector3.Distance(a.position, b.position) >= wg.minDistanceBetweenTorches)));
+        Assert.Equal(0, Debug.errorCount);
+    }
+
+    [Fact]
+    public void InTheDungeonTheRigStandsOnTheFloorSoAStepSoundsIt()
+    {
+        Play();
+        EnterPortal();
+        AudioSource.played.Clear();
+        Scene.headset.localPosition += new Vector3(1, 0, 0);
+        EngineLoop.RunFrames(1);
+        Near(new Vector3(1, 1.7f, 0), Scene.headset.position);
+        Assert.Equal(Scene.player.stepStone, AudioSource.played.Single(c => c.name.StartsWith("Step")));
         Assert.Equal(0, Debug.errorCount);
     }
 

@@ -1,6 +1,7 @@
 // Stand-in of the Unity engine (physics). Written from what src/ calls; not Unity's code.
 // Plain physics: every collider is its world-space axis-aligned bounds. Simulate moves bodies, pushes
-// overlapping solid colliders apart and sends the trigger and collision messages; rays test the boxes.
+// overlapping solid colliders apart, holds fixed joints and sends the trigger and collision messages; rays
+// test the boxes.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -149,6 +150,9 @@ namespace UnityEngine
 
         public static void Simulate(float step)
         {
+            FixedJoint[] joints = Object.FindObjectsOfType<FixedJoint>();
+            foreach (FixedJoint joint in joints)
+                Join(joint);
             foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
             {
                 if (!rb.isKinematic)
@@ -185,6 +189,8 @@ namespace UnityEngine
                 if (!pushed)
                     break;
             }
+            foreach (FixedJoint joint in joints)
+                Hold(joint);
 
             var lastTriggers = triggers;
             var lastCollisions = collisions;
@@ -241,22 +247,23 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Pushes two touching solid colliders apart along their least overlap, split by
-        /// inverse mass, and stops them moving into each other. Returns the contact.</summary>
+        /// <summary>Pushes two touching solid colliders apart along the axis where the least push
+        /// separates them, split by inverse mass, and stops them moving into each other. Returns the contact.</summary>
         private static Contact Resolve(Entry a, Entry b, ref bool pushed)
         {
             Vector3 minA = a.min, maxA = a.max, minB = b.min, maxB = b.max;
             Vector3 va = a.body != null ? a.body.velocity : Vector3.zero;
             Vector3 vb = b.body != null ? b.body.velocity : Vector3.zero;
 
-            // The axis of least overlap among those where one of the two can move.
-            // (If neither can give way on any axis, the least overlap names the contact's side.)
+            // The axis of least depth among those where one of the two can move; the depth on an axis
+            // is how far one must go to clear the other, towards the side of its own centre.
+            // (If neither can give way on any axis, the least depth names the contact's side.)
             int axis = -1;
             float depth = float.MaxValue;
             bool movable = false;
             for (int k = 0; k < 3; k++)
             {
-                float overlap = Mathf.Min(Get(maxA, k), Get(maxB, k)) - Mathf.Max(Get(minA, k), Get(minB, k));
+                float overlap = Mathf.Min(Get(maxA, k) - Get(minB, k), Get(maxB, k) - Get(minA, k));
                 bool canMove = InverseMass(a.body, k) + InverseMass(b.body, k) > 0f;
                 if ((canMove && !movable) || (canMove == movable && overlap < depth))
                 {
@@ -306,6 +313,50 @@ namespace UnityEngine
             {
                 e.min += delta;
                 e.max += delta;
+            }
+        }
+
+        /// <summary>Takes the pose of a body newly connected to the joint, before the step moves them.</summary>
+        private static void Join(FixedJoint joint)
+        {
+            if (joint.connectedBody == joint.joined)
+                return;
+            joint.joined = joint.connectedBody;
+            if (joint.joined == null)
+                return;
+            Transform a = joint.transform, b = joint.joined.transform;
+            joint.offset = Quaternion.Inverse(a.rotation) * (b.position - a.position);
+            joint.turn = Quaternion.Inverse(a.rotation) * b.rotation;
+        }
+
+        /// <summary>Brings the joint's body and the joined body back to the pose they had when joined: the
+        /// one that gives way more takes the other's turn, the gap is shared by inverse mass as a push is,
+        /// and both go on at their common velocity.</summary>
+        private static void Hold(FixedJoint joint)
+        {
+            Rigidbody a = joint.GetComponent<Rigidbody>(), b = joint.joined;
+            if (a == null || b == null || !b.gameObject.activeInHierarchy)
+                return;
+            float wa = InverseMass(a, 0) + InverseMass(a, 1) + InverseMass(a, 2);
+            float wb = InverseMass(b, 0) + InverseMass(b, 1) + InverseMass(b, 2);
+            if (wa + wb == 0f)
+                return;
+            if (wb >= wa)
+                b.rotation = a.rotation * joint.turn;
+            else
+                a.rotation = b.rotation * Quaternion.Inverse(joint.turn);
+            Vector3 gap = a.transform.position + a.rotation * joint.offset - b.transform.position;
+            for (int k = 0; k < 3; k++)
+            {
+                float ia = InverseMass(a, k), ib = InverseMass(b, k);
+                if (ia + ib == 0f)
+                    continue;
+                Vector3 axis = Axis(k, 1f);
+                a.transform.position -= axis * (Get(gap, k) * ia / (ia + ib));
+                b.transform.position += axis * (Get(gap, k) * ib / (ia + ib));
+                float va = Get(a.velocity, k), vb = Get(b.velocity, k), v = (va * ib + vb * ia) / (ia + ib);
+                a.velocity += axis * (v - va);
+                b.velocity += axis * (v - vb);
             }
         }
 

@@ -1,5 +1,6 @@
 // Stand-in of the Unity engine (physics). Written from what src/ calls; not Unity's code.
-// Joints only hold their settings; a joint breaking reaches the game as the host's OnJointBreak message.
+// Physics.Simulate holds a FixedJoint's two bodies together; the other joints only hold their settings. A joint
+// breaking reaches the game as the host's OnJointBreak message.
 namespace UnityEngine
 {
     public struct JointDrive
@@ -17,7 +18,13 @@ namespace UnityEngine
         public bool enablePreprocessing = true;
     }
 
-    public class FixedJoint : Joint { }
+    public class FixedJoint : Joint
+    {
+        // The body joined and its pose in this body's frame when joined.
+        internal Rigidbody joined;
+        internal Vector3 offset;
+        internal Quaternion turn;
+    }
 
     public class HingeJoint : Joint { }
 

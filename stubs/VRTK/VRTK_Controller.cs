@@ -19,8 +19,8 @@ namespace VRTK
     public delegate void ControllerInteractionEventHandler(object sender, ControllerInteractionEventArgs e);
 
     /// <summary>
-    /// One controller. The host sets hand and presses or releases its buttons, which raise the
-    /// events with this controller's reference.
+    /// One controller. The host sets hand, moves it and presses or releases its buttons, which raise the
+    /// events with this controller's reference. The device measures its velocity over the last frame.
     /// </summary>
     public class VRTK_ControllerEvents : MonoBehaviour
     {
@@ -48,6 +48,19 @@ namespace VRTK
         }
 
         internal VRTK_ControllerReference reference;
+        internal Vector3 velocity;
+        Vector3 _lastPosition;
+
+        void Start()
+        {
+            _lastPosition = transform.position;
+        }
+
+        void Update()
+        {
+            velocity = (transform.position - _lastPosition) / Time.deltaTime;
+            _lastPosition = transform.position;
+        }
     }
 
     public class VRTK_ControllerReference

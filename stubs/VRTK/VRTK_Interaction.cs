@@ -14,7 +14,8 @@ namespace VRTK
     /// <summary>
     /// An object the controllers touch, grab and use. The host calls Touch/Untouch, Grab/Ungrab and
     /// Use/Unuse with a controller GameObject; grab needs isGrabbable, use needs isUsable. Grabbing
-    /// does not move the object.
+    /// attaches the object to the controller as its child, snapped to it, with its Rigidbody kinematic;
+    /// releasing gives back its parent and Rigidbody state and throws it with the controller's velocity.
     /// </summary>
     public class VRTK_InteractableObject : MonoBehaviour
     {
@@ -31,6 +32,8 @@ namespace VRTK
         readonly List<GameObject> _touching = new List<GameObject>();
         GameObject _grabbing;
         GameObject _using;
+        Transform _parentBeforeGrab;
+        bool _kinematicBeforeGrab;
 
         public bool IsGrabbed(GameObject grabbedBy = null)
         {
@@ -64,6 +67,16 @@ namespace VRTK
                 return false;
             }
             _grabbing = controller;
+            _parentBeforeGrab = transform.parent;
+            transform.SetParent(controller.transform, true);
+            transform.localPosition = Vector3.zero;
+            transform.localRotation = Quaternion.identity;
+            Rigidbody rb = GetComponent<Rigidbody>();
+            if (rb != null)
+            {
+                _kinematicBeforeGrab = rb.isKinematic;
+                rb.isKinematic = true;
+            }
             Raise(InteractableObjectGrabbed, controller);
             return true;
         }
@@ -73,6 +86,15 @@ namespace VRTK
             if (_grabbing != null && _grabbing == controller)
             {
                 _grabbing = null;
+                // A parent destroyed meanwhile (a room of the floor before) leaves it at the top.
+                transform.SetParent(_parentBeforeGrab ? _parentBeforeGrab : null, true);
+                Rigidbody rb = GetComponent<Rigidbody>();
+                if (rb != null)
+                {
+                    rb.isKinematic = _kinematicBeforeGrab;
+                    VRTK_ControllerEvents events = controller.GetComponentInParent<VRTK_ControllerEvents>();
+                    rb.velocity = events != null ? events.velocity : Vector3.zero;
+                }
                 Raise(InteractableObjectUngrabbed, controller);
             }
         }
