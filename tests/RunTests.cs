@@ -89,7 +89,9 @@ public class RunTests
 
         GameObject[] rooms = Util.GetAllRooms();
         Assert.InRange(rooms.Length, 4, 6);
-        Assert.Single(rooms, r => r.name.StartsWith("StartRoom"));
+        GameObject start = Assert.Single(rooms, r => r.name.StartsWith("StartRoom"));
+        // Pushed apart, not flung: every room lies within a few room widths of the start room.
+        Assert.All(rooms, r => Assert.InRange(Vector3.Distance(r.transform.position, start.transform.position), 0, 80));
         Bounds[] boxes = rooms.Select(r => r.GetComponent<BoxCollider>().bounds).ToArray();
         for (int i = 0; i < boxes.Length; i++)
         {

@@ -101,7 +101,6 @@ namespace UnityEngine
 
         // The boxes of each moving body's colliders, so a push moves them along.
         private static readonly Dictionary<Rigidbody, List<Entry>> boxesOf = new Dictionary<Rigidbody, List<Entry>>();
-        private static readonly Dictionary<Rigidbody, Vector3> moves = new Dictionary<Rigidbody, Vector3>();
 
         /// <summary>Enabled colliders on active objects with their current world boxes.</summary>
         private static List<Entry> Gather()
@@ -182,10 +181,6 @@ namespace UnityEngine
                         Meet(e, withoutBody, newTriggers, newCollisions, ref pushed);
                     (e.body != null ? withBody : withoutBody).Add(e);
                 }
-                // Each body takes the sum of its pushes from this pass at once.
-                foreach (var move in moves)
-                    Shift(move.Key, move.Value);
-                moves.Clear();
                 if (!pushed)
                     break;
             }
@@ -281,9 +276,9 @@ namespace UnityEngine
             {
                 pushed |= depth > ContactSlop * 0.1f;
                 if (wa > 0f)
-                    Move(a.body, normal * (depth * wa / (wa + wb)));
+                    Shift(a.body, normal * (depth * wa / (wa + wb)));
                 if (wb > 0f)
-                    Move(b.body, normal * (-depth * wb / (wa + wb)));
+                    Shift(b.body, normal * (-depth * wb / (wa + wb)));
             }
             // Inelastic: take away the speed with which they close in, again split by inverse mass.
             float closing = Vector3.Dot(va - vb, normal);
@@ -298,12 +293,6 @@ namespace UnityEngine
             // The contact point is the middle of the shared region (on the touching face once apart).
             Vector3 lo = Vector3.Max(minA, minB), hi = Vector3.Min(maxA, maxB);
             return new Contact { a = a, b = b, point = (lo + hi) * 0.5f, normal = normal, relativeVelocity = va - vb };
-        }
-
-        private static void Move(Rigidbody body, Vector3 delta)
-        {
-            moves.TryGetValue(body, out Vector3 sum);
-            moves[body] = sum + delta;
         }
 
         private static void Shift(Rigidbody body, Vector3 delta)
