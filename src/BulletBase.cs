@@ -56,7 +56,7 @@ public class BulletBase : LivingBase
         // Bullets fired by the player never hurt the player.
         if (other.gameObject.tag == "PlayerCollisionObject" && shotFromPlayer == false)
         {
-            other.gameObject.GetComponent<PlayerLiving>().DoHit(this.gameObject, bulletDamage, attackType, Vector3.zero);
+            other.gameObject.GetComponent<PlayerLiving>().DoHit(this.gameObject, bulletDamage, attackType, transform.position);
             if (destroyOnCollide)
             {
                 this.OnDeath(null);

@@ -152,7 +152,7 @@ public class EnemyBase : LivingBase
 
     public virtual void OnHitPlayer(PlayerLiving p)
     {
-        p.DoHit(gameObject, touchDamage, ATTACKTYPE.UNDEFINED, Vector3.zero);
+        p.DoHit(gameObject, touchDamage, ATTACKTYPE.UNDEFINED, p.transform.position);
         if (killOnPlayerTouch)
             OnDeath(null);
     }

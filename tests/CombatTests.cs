@@ -184,12 +184,14 @@ public class CombatTests
         EngineLoop.RunSeconds(0.4f);
         Assert.Equal(7, enemy.health);
         staff.GetComponent<VRTK_InteractableObject>().Unuse(Scene.rightController.gameObject);
+        EngineLoop.RunSeconds(0.5f);
 
         // Enemies aim at the head.
         BulletBase shot = Object.Instantiate(prefab.gameObject, Scene.headset.position + new Vector3(0, 0, 1), Quaternion.identity).GetComponent<BulletBase>();
         shot.GetComponent<Rigidbody>().velocity = new Vector3(0, 0, -10);
         EngineLoop.RunSeconds(0.2f);
         Assert.Equal(5, Scene.player.health);
+        Assert.True(Vector3.Distance(Scene.headset.position, Object.FindObjectsOfType<ParticleSystem>().Single(p => p.name == "ImpactFlesh(Clone)").transform.position) < 1);
         Assert.Equal(0, Debug.errorCount);
     }
 

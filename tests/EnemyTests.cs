@@ -236,6 +236,7 @@ public class EnemyTests
         Assert.Equal(-0.4f, sp.transform.localPosition.y, 3);
         Assert.Equal(health, Scene.player.health);
         Assert.True(Until(() => Scene.player.health == health - 1, 0.5f));
+        Assert.True(Vector3.Distance(Scene.player.transform.position, Object.FindObjectsOfType<ParticleSystem>().Single(p => p.name == "ImpactFlesh(Clone)").transform.position) < 0.1f);
         Assert.False(fire.damageCollider.enabled || fire.lights[0].activeSelf);
         EngineLoop.RunSeconds(0.3f);
 
