@@ -496,9 +496,7 @@ public class ItemTests
         Use(second);
         Assert.False(second.bought || gh.progressHandler.GetProgressItem("EXPLORERWRATH").bought);
 
-        Vector3 step = Scene.generateDungeon.transform.position - Scene.headset.position;
-        Scene.cameraRig.position += new Vector3(step.x, 0, step.z);
-        EngineLoop.RunSeconds(1.5f);
+        RunTests.EnterPortal();
         Assert.Equal((8, 8, 0), (Scene.player.maxHealth, Scene.player.health, Scene.player.meeleDamage));
         Assert.Equal(0, Debug.errorCount);
     }

@@ -19,7 +19,7 @@ public class RunTests
     static void HeadsetOnStart() => Near(Scene.startPosition.position + Vector3.up * Scene.headset.position.y, Scene.headset.position);
 
     // The player walks (headset height kept) into the dungeon portal.
-    static void EnterPortal(float seconds = 1.5f)
+    internal static void EnterPortal(float seconds = 1.5f)
     {
         Vector3 step = Scene.generateDungeon.transform.position - Scene.headset.position;
         Scene.cameraRig.position += new Vector3(step.x, 0, step.z);
