@@ -272,8 +272,16 @@ public class ItemTests
             Assert.Equal((Vector3.zero, Vector3.one), (chest.spawnParent.GetChild(0).localPosition, chest.spawnParent.GetChild(0).localScale));
             Assert.Equal(new[] { "ChestOpen" }, chest.GetComponent<Animator>().triggers);
         }
-        Assert.NotNull(chests[0].GetComponentInChildren<ItemKey>());
         Assert.NotNull(chests[1].GetComponentInChildren<ItemWeighted>());
+
+        // The physics steps under the hidden spot leave the loot there; the clip then grows the spot back.
+        EngineLoop.RunFrames(3);
+        chests[0].spawnParent.localScale = Vector3.one;
+        ItemKey loot = chests[0].GetComponentInChildren<ItemKey>();
+        Assert.InRange(Vector3.Distance(chests[0].spawnParent.position, loot.transform.position), 0, 0.01f);
+        Scene.rightController.transform.position = loot.transform.position;
+        Scene.rightController.GetComponentInChildren<VRTK_InteractGrab>().AttemptGrab();
+        Assert.True(Io(loot).IsGrabbed(R));
         Assert.Equal(0, Debug.errorCount);
     }
 

@@ -154,6 +154,11 @@ public class RunTests
         EnterPortal();
         GameObject firstRoom = Util.GetAllRooms()[0];
         Scene.player.currentCash = 7;
+        GameObject held = new GameObject("Held");
+        held.AddComponent<Rigidbody>();
+        held.AddComponent<VRTK_InteractableObject>().isGrabbable = true;
+        held.AddComponent<BaseInteract>();
+        Assert.True(held.GetComponent<VRTK_InteractableObject>().Grab(Scene.rightController.gameObject));
         GameObject perk = new GameObject("Perk");
         perk.AddComponent<VRTK_InteractableObject>().isUsable = true;
         perk.AddComponent<PerkUpgradeItem>();
@@ -161,6 +166,7 @@ public class RunTests
         EngineLoop.RunFrames(5);
         Assert.True(firstRoom == null && Util.GetAllRooms().Length >= 4);
         Assert.Equal((2, "Floor 2", 7), (gh.currentFloor, gh.onScreenInfos.txtSubtitle.text, Scene.player.currentCash));
+        Near(Scene.rightController.transform.position, held.transform.position);
 
 #pragma warning disable CS0618
         GameObject table = new GameObject("UpgradeTable");

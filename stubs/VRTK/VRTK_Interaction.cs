@@ -14,7 +14,8 @@ namespace VRTK
     /// <summary>
     /// An object the controllers touch, grab and use. The host calls Touch/Untouch, Grab/Ungrab and
     /// Use/Unuse with a controller GameObject; grab needs isGrabbable, use needs isUsable. Grabbing
-    /// attaches the object to the controller as its child, snapped to it, with its Rigidbody kinematic;
+    /// attaches the object to the controller as its child, snapped to it, with its Rigidbody kinematic,
+    /// and each physics step brings it back to the controller's point (its turn is left free);
     /// releasing gives back its parent and Rigidbody state and throws it with the controller's velocity.
     /// </summary>
     public class VRTK_InteractableObject : MonoBehaviour
@@ -79,6 +80,14 @@ namespace VRTK
             }
             Raise(InteractableObjectGrabbed, controller);
             return true;
+        }
+
+        void FixedUpdate()
+        {
+            if (_grabbing != null)
+            {
+                transform.position = _grabbing.transform.position;
+            }
         }
 
         public void Ungrab(GameObject controller)
