@@ -57,7 +57,9 @@ public class ArrowPullback : MonoBehaviour
 
     private void RightControllerEvents_TriggerReleased(object sender, ControllerInteractionEventArgs e)
     {
-        Released();
+        // Only the hand that drew the string lets it go.
+        if (e.controllerReference.actual.transform == _currentControllerPos)
+            Released();
     }
 
 
@@ -90,7 +92,8 @@ public class ArrowPullback : MonoBehaviour
 
     private void LeftControllerEvents_TriggerReleased(object sender, ControllerInteractionEventArgs e)
     {
-        Released();
+        if (e.controllerReference.actual.transform == _currentControllerPos)
+            Released();
     }
 
     private void RightControllerEvents_TriggerPressed(object sender, ControllerInteractionEventArgs e)
@@ -135,6 +138,11 @@ public class ArrowPullback : MonoBehaviour
     private void LeftControllerEvents_TriggerPressed(object sender, ControllerInteractionEventArgs e)
     {       
         if (!canGrab)
+        {
+            return;
+        }
+        // As for the right hand: a left hand that already holds an item cannot draw the string.
+        if (GameHandler.instance.itemInLeftController != null)
         {
             return;
         }

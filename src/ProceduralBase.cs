@@ -24,7 +24,7 @@ public abstract class ProceduralBase : MonoBehaviour
 
 	/// <summary>
 	/// Picks uniformly at random, keeps the pick if its probability test passes and rerolls
-	/// otherwise; returns null for a null or empty list.
+	/// otherwise; returns null for a null or empty list, or one where no probability is above 0.
 	/// </summary>
 	protected ProceduralEntry RollWeightedEntry(ProceduralEntry[] _list)
 	{
@@ -33,7 +33,7 @@ public abstract class ProceduralBase : MonoBehaviour
 			return null;
 		}
 
-		if (_list.Length == 0)
+		if (_list.Length == 0 || !System.Array.Exists(_list, e => e.probability > 0))
 		{
 			return null;
 		}
@@ -44,7 +44,7 @@ public abstract class ProceduralBase : MonoBehaviour
 			return _list[randomIndex];
 		}
 
-		// Recurses until some entry passes, so a list where every probability is 0 never returns.
+		// Recurses until some entry passes; the check above leaves at least one entry that can.
 		return RollWeightedEntry(_list);
 	}
 }

@@ -39,12 +39,14 @@ public class RandomItemSpawner : MonoBehaviour {
             // does.
             if (Random.Range(0.0f, 1.0f) > dropPosIterator.spawnProbability) continue;
             GameObject dropThing = null;
+            // Nothing to pick when no entry has both an item and a probability above 0.
+            if (!System.Array.Exists(dropEntries, e => e.item != null && e.probability > 0)) continue;
 
             // Pick random entries until one is valid
             while (dropThing == null)
             {
-                // Loops forever if dropEntries is empty or every probability is 0; an entry that
-                // passes with no item also keeps looping.
+                // Ends, since the check above leaves an entry with an item that can pass; one that
+                // passes with no item just draws again.
                 var randomIterator = dropEntries[Random.Range(0, dropEntries.Length)];
 
                 if (randomIterator.IsValid())

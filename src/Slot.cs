@@ -50,6 +50,8 @@ public class Slot : MonoBehaviour
     private void Interactobj_InteractableObjectUngrabbed(object sender, InteractableObjectEventArgs e)
     {
         print("UNGRABBED");
+        // Any release ends the hover that added this listener, whether or not the item is stored.
+        (sender as VRTK_InteractableObject).InteractableObjectUngrabbed -= Interactobj_InteractableObjectUngrabbed;
         // Ignores releases after the slot was hidden, so closing the inventory while holding an
         // item does not store it.
         if (!gameObject.activeInHierarchy)
@@ -85,8 +87,6 @@ public class Slot : MonoBehaviour
 
         _meshRend.material.SetColor("_EmissionColor", Color.black);
         objInSlot = rb.gameObject;
-
-        (sender as VRTK_InteractableObject).InteractableObjectUngrabbed -= Interactobj_InteractableObjectUngrabbed;
     }
 
     /// <summary>

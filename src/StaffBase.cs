@@ -93,7 +93,7 @@ public class StaffBase : BaseInteract
 		meshRenderer.material.SetColor("_EmissionColor", Color.black);
 
 		var bullet = Instantiate(bulletToShoot.gameObject, tipVelocity.transform.position, Quaternion.identity);
-		bullet.GetComponent<Rigidbody>().velocity = transform.up * pl.bulletSpeed;
+		bullet.GetComponent<Rigidbody>().velocity = transform.up * pl.bulletSpeed * bulletSpeedMultiplicator;
 
 		var bb = bullet.GetComponent<BulletBase>();
 

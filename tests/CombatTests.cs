@@ -165,6 +165,7 @@ public class CombatTests
         BulletBase prefab = Bullet();
         StaffBase staff = Staff(prefab);
         staff.extraRangeDamage = 1;
+        staff.bulletSpeedMultiplicator = 0.8f;
         Scene.player.rangeDamage = 2;
         Grab(staff, Scene.rightController);
         Vector3 tip = staff.tipVelocity.transform.position;
@@ -175,7 +176,7 @@ public class CombatTests
         Assert.Empty(Object.FindObjectsOfType<BulletBase>());
         EngineLoop.RunSeconds(0.1f);
         BulletBase first = Object.FindObjectsOfType<BulletBase>().Single();
-        Assert.True(first.GetComponent<Rigidbody>().velocity == new Vector3(0, 15, 0));
+        Assert.True(first.GetComponent<Rigidbody>().velocity == new Vector3(0, 12, 0));
         Assert.Equal(3, first.bulletDamage);
         EngineLoop.RunSeconds(0.5f);
         Assert.False(first.enabled);
@@ -216,6 +217,9 @@ public class CombatTests
         EngineLoop.RunFrames(3);
         Assert.Equal(0.35f, bow.arrowPullback.currentPullback, 3);
         Assert.True(arrow.transform.position == at + new Vector3(0, 0, 1.01f));
+        // The bow hand's trigger does not let the string go.
+        Scene.rightController.ReleaseTrigger();
+        Assert.True(bow.arrowPullback.isGrabbing);
         Scene.leftController.ReleaseTrigger();
         EngineLoop.RunFrames(2);
         Assert.True(arrow.shot);
@@ -226,6 +230,10 @@ public class CombatTests
         Assert.Equal(40 - 30, enemy.health);
         Assert.Same(head.transform, arrow.transform.parent);
         Assert.True(arrow.GetComponent<Rigidbody>().isKinematic);
+        // A hand that holds an item does not draw.
+        Grab(Staff(Bullet()), Scene.leftController);
+        Scene.leftController.PressTrigger();
+        Assert.False(bow.arrowPullback.isGrabbing);
         Assert.Equal(0, Debug.errorCount);
     }
 

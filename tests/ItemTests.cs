@@ -303,6 +303,9 @@ public class ItemTests
         RandomItemSpawner random = Add<RandomItemSpawner>(Go("Random", room, Vector3.zero));
         random.dropPositions = new[] { new RandomItemSpawner.DropPosition { offset = Vector3.right, spawnProbability = 1 }, new RandomItemSpawner.DropPosition { offset = -Vector3.right, spawnProbability = 0 } };
         random.dropEntries = new[] { new RandomItemSpawner.DropEntry { item = Item<ItemKey>("Key").gameObject, probability = 0 }, new RandomItemSpawner.DropEntry { item = Item<AncientCoin>("AncientCoin").gameObject, probability = 1 } };
+        RandomItemSpawner none = Add<RandomItemSpawner>(Go("None", room, Vector3.zero));
+        none.dropPositions = random.dropPositions;
+        none.dropEntries = new[] { random.dropEntries[0], new RandomItemSpawner.DropEntry { probability = 1 } };
         SwordInGroundSpawner ground = Add<SwordInGroundSpawner>(Go("SwordInGround", room, -Vector3.forward));
         ground.spawnList = new[] { Sword() };
         ground.probability = 1;
@@ -369,6 +372,7 @@ public class ItemTests
             new ProceduralBow.ProceduralString { probability = 1, tier = 0, damageMultiplier = 5 },
             new ProceduralBow.ProceduralString { probability = 1, tier = 1, damageMultiplier = 1.2f, stringColor = Color.red }
         };
+        pb.proceduralEffects = new[] { new ProceduralBow.ProceduralEffect { effect = EFFECT.FIRE } };
 
         for (int i = 0; i < 20; i++)
         {
@@ -420,6 +424,16 @@ public class ItemTests
         Io(crystal).Grab(R);
         Assert.Null(slot.objInSlot);
         Assert.False(crystal.GetComponent<RotateInInventory>().enabled || crystal.GetComponent<BoxCollider>().isTrigger);
+        // Let go over a slot that closing hid, taken away and let go after it shows again: not stored there.
+        Slot hidden = inv.slots[1];
+        R.transform.position = hidden.transform.position;
+        EngineLoop.RunFrames(2);
+        hidden.gameObject.SetActive(false);
+        Io(crystal).Ungrab(R);
+        Io(crystal).Grab(R);
+        R.transform.position = Scene.headset.position;
+        EngineLoop.RunFrames(2);
+        hidden.gameObject.SetActive(true);
 
         foreach (Vector3 to in new[] { Scene.headset.position + Vector3.up, slot.transform.position })
         {
