@@ -44,7 +44,7 @@ public class DropTable : MonoBehaviour
             {
                 int amountToSpawn = _e.amount;
                 if (_e.hasRandomAmount)
-                    amountToSpawn = Random.Range(_e.minAmount, _e.maxAmount);
+                    amountToSpawn = Random.Range(_e.minAmount, _e.maxAmount + 1);
 
                 // One offset is rolled per entry, so every copy of that entry spawns at the same
                 // point.

@@ -11,7 +11,7 @@ public class PlayerTeleport : MonoBehaviour
 
     /// <summary>
     /// The grip handlers are empty and Update does nothing, so holding both grips has no effect;
-    /// handlers are added in OnEnable and never removed.
+    /// handlers are added in OnEnable and removed in OnDisable.
     /// </summary>
     public float timeToHoldBothGrips = 2f;
 
@@ -32,6 +32,15 @@ public class PlayerTeleport : MonoBehaviour
 
         GameHandler.instance.rightControllerEvents.GripReleased += RightControllerEvents_GripReleased;
         GameHandler.instance.leftControllerEvents.GripReleased += LeftControllerEvents_GripReleased;
+    }
+
+    private void OnDisable()
+    {
+        GameHandler.instance.leftControllerEvents.GripPressed -= LeftControllerEvents_GripPressed;
+        GameHandler.instance.rightControllerEvents.GripPressed -= RightControllerEvents_GripPressed;
+
+        GameHandler.instance.rightControllerEvents.GripReleased -= RightControllerEvents_GripReleased;
+        GameHandler.instance.leftControllerEvents.GripReleased -= LeftControllerEvents_GripReleased;
     }
 
     private void LeftControllerEvents_GripReleased(object sender, ControllerInteractionEventArgs e)

@@ -64,14 +64,14 @@ public class ProceduralBow : ProceduralBase
 		var effectData = (ProceduralEffect)RollWeightedEntry(proceduralEffects);
 
 		string name = "";
-		// Reads arcData.tier before the null check further down, so an empty arc list throws here.
-		int arcTier = arcData.tier;
-		int minTier = arcData.tier - maxTierDifference;
+		// With no arc rolled, any string tier is accepted.
+		int arcTier = arcData != null ? arcData.tier : int.MinValue;
+		int minTier = arcData != null ? arcData.tier - maxTierDifference : int.MinValue;
 
 		// Gives up after 100 rerolls; the last string stays even if its tier is still too low.
 		for (int i = 0; i < 100; i++)
 		{
-			if (stringData.tier >= minTier) break;
+			if (stringData == null || stringData.tier >= minTier) break;
 			stringData = (ProceduralString)RollWeightedEntry(proceduralStrings);
 		}
 

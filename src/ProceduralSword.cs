@@ -64,15 +64,14 @@ public class ProceduralSword : ProceduralBase
 		var effectData = (ProceduralEffect)RollWeightedEntry(proceduralEffects);
 
 		string name = "";
-		// Reads bladeData.tier before the null check further down, so an empty blade list throws
-		// here.
-		int arcTier = bladeData.tier;
-		int minTier = bladeData.tier - maxTierDifference;
+		// With no blade rolled, any handle tier is accepted.
+		int arcTier = bladeData != null ? bladeData.tier : int.MinValue;
+		int minTier = bladeData != null ? bladeData.tier - maxTierDifference : int.MinValue;
 
 		// Gives up after 100 rerolls and keeps whichever handle came last.
 		for (int i = 0; i < 100; i++)
 		{
-			if (handleData.tier >= minTier) break;
+			if (handleData == null || handleData.tier >= minTier) break;
 			handleData = (ProceduralHandle)RollWeightedEntry(proceduralHandles);
 		}
 

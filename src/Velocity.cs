@@ -25,9 +25,10 @@ public class Velocity : MonoBehaviour
 
         newPos = gameObject.transform.position;
         // World-space units per second since the last frame, with the first frame measured from
-        // the Start position. A frame with Time.deltaTime of zero, as with timeScale 0, divides by
-        // zero.
-        velocity = (newPos - oldPos) / Time.deltaTime;
+        // the Start position. A frame with Time.deltaTime of zero, as with timeScale 0, keeps the
+        // last velocity.
+        if (Time.deltaTime > 0)
+            velocity = (newPos - oldPos) / Time.deltaTime;
         speed = velocity.magnitude;
         oldPos = newPos;
 
