@@ -77,7 +77,7 @@ public class RoomGeneratorRule : MonoBehaviour
         }
 
         // The total is truncated, so a sum like 0.999 yields 99 slots, and a total under 0.01
-        // gives an empty table that Random.Range cannot index.
+        // gives an empty table.
         int[] chances = new int[(int)(maxValue * 100)];
         int cRuleIndex = 0;
         float currentProb = nextRules[cRuleIndex].probability;
@@ -91,11 +91,17 @@ public class RoomGeneratorRule : MonoBehaviour
             }
         }
 
+        // Null when no slot holds a next rule whose criticalPath matches _critical: none has it,
+        // or its weight got no slot.
+        if (!chances.Any(c => nextRules[c].criticalPath == _critical)) {
+            return null;
+        }
+
         int index = chances[Random.Range(0, chances.Length)];
         NextRule final = nextRules[index];
-        // Rerolls until criticalPath matches _critical, and never returns if no next rule matches.
-        if (final.criticalPath != _critical) {
-            return GetRandomNextRuleOf(_ruleName, _critical);
+        // Rerolls on the same table until criticalPath matches _critical.
+        while (final.criticalPath != _critical) {
+            final = nextRules[chances[Random.Range(0, chances.Length)]];
         }
         return GetRule(final.nextName);
     }

@@ -73,8 +73,9 @@ public class WorldGeneratorRule : MonoBehaviour
         return foundRules.ToArray();
     }
     /// <summary>
-    /// Returns null when there are no next rules or none match the wanted critical flag. Otherwise
-    /// it draws by weight and redraws until the critical flag matches.
+    /// Returns null when there are no next rules or none match the wanted critical flag, or none
+    /// that match has a slot in the table. Otherwise it draws by weight and redraws until the
+    /// critical flag matches.
     /// </summary>
     public WorldGenRule GetRandomNextRuleOf(string _ruleName, bool _critical)
     {
@@ -116,13 +117,16 @@ public class WorldGeneratorRule : MonoBehaviour
             }
         }
 
-        // Random.Range with int arguments excludes the max, so every slot can be drawn. A total
-        // weight under 0.01 gives a zero-length table.
+        // A total weight under 0.01 gives a zero-length table, and a matching rule whose weight
+        // is used up gets no slot; then nothing can be drawn.
+        if (!System.Array.Exists(arr, r => _nextRules[r].criticalPath == _critical))
+            return null;
+
+        // Random.Range with int arguments excludes the max, so every slot can be drawn.
         NextRule next = _nextRules[arr[Random.Range(0, arr.Length)]];
-        // A mismatch retries by recursion. hasCrit above ensures a match exists, but the draw
-        // still needs that match to have a nonzero weight.
-        if (next.criticalPath != _critical)
-            return GetRandomNextRuleOf(_ruleName, _critical);
+        // A mismatch redraws from the same table; the check above ensures a matching slot.
+        while (next.criticalPath != _critical)
+            next = _nextRules[arr[Random.Range(0, arr.Length)]];
 
         return GetRule(next.nextName);
     }

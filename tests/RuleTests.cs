@@ -43,6 +43,7 @@ public class RuleTests
         var light = Enumerable.Range(0, 200).Select(_ => rules.GetRandomNextRuleOf("light", false).ruleName).ToList();
         Assert.Contains("hall", light);
         Assert.Contains("room", light);
+        Assert.Null(rules.GetRandomNextRuleOf("light", true));
     }
 
 #pragma warning disable CS0612
@@ -56,6 +57,8 @@ public class RuleTests
             new WorldGeneratorRule.WorldGenRule { ruleName = "start", nextRules = new[] { Next("a", 0.5f, false), Next("b", 0.5f, true) } },
             new WorldGeneratorRule.WorldGenRule { ruleName = "a", nextRules = new[] { Next("b", 0.25f, false) } },
             new WorldGeneratorRule.WorldGenRule { ruleName = "b", nextRules = new NextRule[0] },
+            new WorldGeneratorRule.WorldGenRule { ruleName = "c", nextRules = new[] { Next("a", 0.5f, false), Next("b", 0, true) } },
+            new WorldGeneratorRule.WorldGenRule { ruleName = "d", nextRules = new[] { Next("a", 0.005f, false) } },
         };
         Assert.Equal("start", rules.GetInitRule().ruleName);
         Assert.All(Enumerable.Range(0, 50), _ => Assert.Equal("b", rules.GetRandomNextRuleOf("start", true).ruleName));
@@ -63,6 +66,9 @@ public class RuleTests
         Assert.All(Enumerable.Range(0, 50), _ => Assert.Equal("b", rules.GetRandomNextRuleOf("a", false).ruleName));
         Assert.Null(rules.GetRandomNextRuleOf("a", true));
         Assert.Null(rules.GetRandomNextRuleOf("b", false));
+        // A wanted rule without weight, or a total under one slot, gives nothing to draw.
+        Assert.Null(rules.GetRandomNextRuleOf("c", true));
+        Assert.Null(rules.GetRandomNextRuleOf("d", false));
     }
 #pragma warning restore CS0612
 
