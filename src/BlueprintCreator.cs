@@ -61,10 +61,10 @@ public class BlueprintCreator : MonoBehaviour
 
         Room room = GetComponent<Room>();
         // Rotates the centre offset by spawnedRotation quarter turns so it matches the rotated
-        // blueprint; the int cast drops fractions of the old z.
+        // blueprint.
         if (room.spawnedRotation == 1)
         {
-            int oldX = (int)_center.z;
+            float oldX = _center.z;
             _center.z = -_center.x;
             _center.x = oldX;
         }
@@ -74,7 +74,7 @@ public class BlueprintCreator : MonoBehaviour
         }
         else if (room.spawnedRotation == 3)
         {
-            int oldX = (int)_center.z;
+            float oldX = _center.z;
             _center.z = _center.x;
             _center.x = -oldX;
         }

@@ -54,28 +54,29 @@ public class BlueprintCreatorCorridor : MonoBehaviour
             BoxCollider c = r.GetComponent<BoxCollider>();
             Bounds b = c.bounds;
 
-            // A door of this piece within 0.5 of a door of another room counts as one more
-            // connection on that door's side.
+            // A door of this piece within 0.5 of a door of another room connects that door's side,
+            // counted once even if the grid or another door already connected it.
             foreach (Door thisDoor in thisRoom.doors) {
                 foreach (Door thatDoor in r.GetComponent<Room>().doors) { 
                     if (Vector3.Distance(thisDoor.transform.position, thatDoor.transform.position) < 0.5f) {
-                        // One side can be counted twice, once from the grid and once from a door,
-                        // which can push connections past the real number of open sides.
-                        connections++;
                         // this also works for corners and 3 doors since it is mostly (except in the corners) equal 
-                        if (thisDoor.orientation == DOORDIRECTION.NORTH) {
+                        if (thisDoor.orientation == DOORDIRECTION.NORTH && !northConnected) {
+                            connections++;
                             northConnected = true;
                         }
 
-                        if (thisDoor.orientation == DOORDIRECTION.SOUTH) {
+                        if (thisDoor.orientation == DOORDIRECTION.SOUTH && !southConnected) {
+                            connections++;
                             southConnected = true;
                         }
 
-                        if (thisDoor.orientation == DOORDIRECTION.WEST) {
+                        if (thisDoor.orientation == DOORDIRECTION.WEST && !westConnected) {
+                            connections++;
                             westConnected = true;
                         }
 
-                        if (thisDoor.orientation == DOORDIRECTION.EAST) {
+                        if (thisDoor.orientation == DOORDIRECTION.EAST && !eastConnected) {
+                            connections++;
                             eastConnected = true;
                         }
                     }

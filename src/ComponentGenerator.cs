@@ -93,22 +93,27 @@ public class ComponentGenerator : MonoBehaviour
                         }
 
                         if (canSpawn) {
-                            // only spawn once rules
+                            // only spawn once rules; a rerolled rule (canSpawn false) must pass this and the
+                            // connect point constraint again, and nothing spawns here if no try passes
                             for (int l = 0; l < 25; l++) {
                                 foreach (NextRule nr2 in rule.nextRules) {
-                                    if (nr2.nextName == nextRule.ruleName && nr2.onlyOnce) {
-                                        if (!onlyOnceRules.Contains(nr2.nextName)) {
-                                            onlyOnceRules.Add(nr2.nextName);
+                                    if (nr2.nextName == nextRule.ruleName && (nr2.onlyOnce || !canSpawn)) {
+                                        if (!onlyOnceRules.Contains(nr2.nextName) &&
+                                            (nr2.endPosNameConstraint == null || nr2.endPosNameConstraint.Length == 0 || nextConnectPos.name == nr2.endPosNameConstraint)) {
+                                            if (nr2.onlyOnce) onlyOnceRules.Add(nr2.nextName);
+                                            canSpawn = true;
                                             l = 100; // break out
                                             // we don't say the next rule isn't parsed in the "more than one same pos issue" check
                                             // we are fine with that
                                             break;
                                         } else {
                                             nextRule = generatorRule.GetRandomNextRuleOf(rule.ruleName, false);
+                                            canSpawn = false;
                                         }
                                     }
                                 }
                             }
+                            if (!canSpawn) { continue; }
 
                             // nextRule may have been rerolled above, so its possibleSpawns is read
                             // only here, after both checks.

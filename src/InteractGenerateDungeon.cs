@@ -9,18 +9,19 @@ public class InteractGenerateDungeon : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (!Util.IsPlayerTag(other.tag)) {
+        if (!Util.IsPlayerTag(other.tag) || generationStarted) {
             return;
         }
 
         Debug.Log("GENERATION STARTED FOR DUNGEON!");
-        // The 0.5 s delay runs StartGeneration once per player entry; several entries queue
-        // several generations.
+        // The 0.5 s delay runs StartGeneration once; further entries are ignored until it has run.
+        generationStarted = true;
         Invoke("StartGeneration", 0.5f);
     }
 
     void StartGeneration()
     {
+        generationStarted = false;
         AudioManager.instance.PlayOneShotAt(transform.position, 1.0f, 1.0f, 1.0f, generateSound, 10, 12);
 
         GameHandler.instance.inventory.ClearInventory();

@@ -75,9 +75,15 @@ public class RunTests
         Scene.player.currentCash = 9;
         gh.progressHandler.GetProgressItem("EXPLORERHEART").bought = true;
 
-        EnterPortal(0.4f);
+        // Stepping out and back in before it starts queues no second generation: the first dungeon stays.
+        EnterPortal(0.2f);
+        Scene.cameraRig.position += new Vector3(0, 0, -3);
+        EngineLoop.RunFrames(1);
+        EnterPortal(0.2f);
         Assert.True(Scene.homeBase.activeSelf && stored != null);
-        EngineLoop.RunSeconds(1.1f);
+        EngineLoop.RunSeconds(0.25f);
+        GameObject[] built = Util.GetAllRooms();
+        EngineLoop.RunSeconds(0.85f);
         Assert.True(stored == null && !Scene.homeBase.activeSelf);
         Assert.Equal((0, 8, 8), (Scene.player.currentCash, Scene.player.maxHealth, Scene.player.health));
         Near(Vector3.zero, Scene.cameraRig.position);
@@ -88,6 +94,7 @@ public class RunTests
         Assert.NotNull(wg.GetComponent<NavMeshSurface>().navMeshData);
 
         GameObject[] rooms = Util.GetAllRooms();
+        Assert.Equal(built, rooms);
         Assert.InRange(rooms.Length, 4, 6);
         GameObject start = Assert.Single(rooms, r => r.name.StartsWith("StartRoom"));
         // Pushed apart, not flung: every room lies within a few room widths of the start room.
@@ -280,6 +287,29 @@ public class RunTests
     }
 
     [Fact]
+    public void AnOnlyOnceRuleGrowsOnceAndARerolledRuleKeepsToItsConnectPoint()
+    {
+        Play();
+        GameObject init = Piece("Base", Vector3.zero, new Vector3(2, 0, 0), new Vector3(2, 0, 8)).gameObject;
+        GameObject block = Piece("Block", new Vector3(-2, 0, 0)).gameObject;
+        foreach (bool tied in new[] { false, true })
+        {
+            ComponentGenerator gen = GrowingRoom(init, block);
+            RoomGeneratorRule.RoomGenRule start = gen.generatorRule.ruleset[0];
+            start.nextRules[0].onlyOnce = true;
+            if (tied)
+            {
+                // "Tied" may grow only at a connect point named "Far", which the base lacks.
+                start.nextRules = start.nextRules.Append(new NextRule { nextName = "Tied", probability = 1, endPosNameConstraint = "Far" }).ToArray();
+                gen.generatorRule.ruleset = gen.generatorRule.ruleset.Append(new RoomGeneratorRule.RoomGenRule { ruleName = "Tied", possibleSpawns = new[] { block }, nextRules = new NextRule[0] }).ToArray();
+            }
+            gen.CreateRoomComponent();
+            Assert.Single(gen.GetComponentsInChildren<RoomComponent>(), c => c.name.StartsWith("Block"));
+        }
+        Assert.Equal(0, Debug.errorCount);
+    }
+
+    [Fact]
     public void PieceOptionsAreRolledWhenTheRoomIsGrownAndTheRandomPieceIsAttachedOnce()
     {
         Play();
@@ -318,14 +348,14 @@ public class RunTests
     {
         Play();
         Room hall = Scene.worldGenerator.roomInfos[1].rooms[0].GetComponent<Room>();
-        hall.GetComponent<BoxCollider>().center = new Vector3(2, 2, 0);
+        hall.GetComponent<BoxCollider>().center = new Vector3(2, 2, 0.5f);
         hall.amountOfEnemies = 0;
         GameObject bp = Object.Instantiate(Scene.worldGenerator.blueprintCreator, new Vector3(40, 0, 40), Quaternion.Euler(0, 90, 0));
         BlueprintCreator creator = bp.GetComponent<BlueprintCreator>();
         creator.reference = hall;
         creator.CreateBlprint();
         Room blueprint = bp.GetComponent<Room>();
-        Assert.Equal(hall.doors.Select(d => (d.transform.localPosition - new Vector3(2, 0, 0), d.orientation)), blueprint.doors.Select(d => (d.transform.localPosition, d.orientation)));
+        Assert.Equal(hall.doors.Select(d => (d.transform.localPosition - new Vector3(2, 0, 0.5f), d.orientation)), blueprint.doors.Select(d => (d.transform.localPosition, d.orientation)));
         Assert.Equal(new Vector3(8, 4, 12), bp.GetComponent<BoxCollider>().size);
         Assert.Equal(System.MathF.Sqrt(224) / 2 + 4, bp.GetComponent<SphereCollider>().radius, 3);
 
@@ -345,7 +375,7 @@ public class RunTests
     {
         Play();
         Transform parent = new GameObject("Corridors").transform;
-        // A full 3x3 block, a 3x3 ring and a run of two between the doors of a room.
+        // A full 3x3 block with a room door between two cells, a 3x3 ring and a run of two between the doors of a room.
         var cells = new List<Vector3Int> { new Vector3Int(80, 0, 0), new Vector3Int(84, 0, 0) };
         for (int x = 0; x < 3; x++)
             for (int z = 0; z < 3; z++)
@@ -356,7 +386,7 @@ public class RunTests
         GameObject roomObj = Obj("Room", null, new Vector3(82, 0, 20), "RoomBounds");
         roomObj.AddComponent<BoxCollider>();
         Room room = roomObj.AddComponent<Room>();
-        room.doors = new[] { Obj("Door", null, new Vector3(78, 0, 0)).AddComponent<Door>(), Obj("Door", null, new Vector3(86, 0, 0)).AddComponent<Door>() };
+        room.doors = new[] { Obj("Door", null, new Vector3(78, 0, 0)).AddComponent<Door>(), Obj("Door", null, new Vector3(86, 0, 0)).AddComponent<Door>(), Obj("Door", null, new Vector3(2, 0, 0)).AddComponent<Door>() };
         var added = cells.ToDictionary(c => c, c => Object.Instantiate(Scene.worldGenerator.corridor2Blueprint, c, Quaternion.identity, parent));
         foreach (GameObject blueprint in added.Values.ToArray())
             blueprint.GetComponent<BlueprintCreatorCorridor>().ExchangeBlueprintForOriginal(added);
