@@ -26,6 +26,7 @@ public class Connection
         // SetPixel alone does not upload it to the GPU until Apply is called.
         bgTexture = new Texture2D(1, 1);
         bgTexture.SetPixel(0, 0, new Color(0, 0, 0, 0.5f));
+        bgTexture.Apply();
 
         _roomGenRule = _rg;
 
@@ -44,6 +45,7 @@ public class Connection
     {
         bgTexture = new Texture2D(1, 1);
         bgTexture.SetPixel(0, 0, new Color(0, 0, 0, 0.5f));
+        bgTexture.Apply();
 
         _worldGenRule = _wg;
 
