@@ -13,7 +13,8 @@ public class KillOnCollide : MonoBehaviour
     {
         if(collision.transform.tag != "PlayerWeapon")
         {
-            if (collision.relativeVelocity.magnitude > minVelocityMagnitudeToKill)
+            // Health is -1 once dead, so a body left lying does not die again on each collision.
+            if (collision.relativeVelocity.magnitude > minVelocityMagnitudeToKill && GetComponent<LivingBase>().health >= 0)
             {
                 GetComponent<LivingBase>().OnDeath(null);
             }

@@ -97,7 +97,7 @@ public class LivingBase : MonoBehaviour
 
     public bool IsGrounded()
     {
-        return Physics.Raycast(this.transform.position + new Vector3(0, 0.05f, 0), Vector3.down, 0.1f, ~LayerMask.NameToLayer("Ground"));
+        return Physics.Raycast(this.transform.position + new Vector3(0, 0.05f, 0), Vector3.down, 0.1f, 1 << LayerMask.NameToLayer("Ground"));
     }
 
     public void Heal(int amount, bool overMax = false)
@@ -193,9 +193,7 @@ public class LivingBase : MonoBehaviour
         {
             yield return new WaitForSeconds(2.5f);
             timer -= 2.5f;
-            // Poison always takes 1 health per pulse, while HitEvent listeners are told dmg; fire
-            // does the reverse.
-            DoEffectHit(1, ATTACKTYPE.POISON);
+            DoEffectHit(dmg, ATTACKTYPE.POISON);
             HitEventInfos hitInfos = new HitEventInfos(this.gameObject, ATTACKTYPE.POISON);
             HitEvent?.Invoke(hitInfos, dmg);
             if (this.health <= 0)
@@ -222,8 +220,7 @@ public class LivingBase : MonoBehaviour
             timer -= 2.5f;
             DoEffectHit(dmg, ATTACKTYPE.FIRE);
             HitEventInfos hitInfos = new HitEventInfos(this.gameObject, ATTACKTYPE.FIRE);
-            // Listeners always receive 1 for a fire pulse, while the health loss uses dmg.
-            HitEvent?.Invoke(hitInfos, (int)1);
+            HitEvent?.Invoke(hitInfos, dmg);
             if (this.health <= 0)
             {
                 break;

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -12,12 +13,13 @@ public class ScriptActivatorOnDestroy : MonoBehaviour
 
     private void Start()
     {
-        // Overwrites any inspector value. Each DeathEvent counts as one death.
-        amountTillEnable = objectsToWatch.Length;
+        // Overwrites any inspector value. Each DeathEvent counts as one death; empty or already
+        // destroyed entries are not counted, as OnEnable subscribes to none of them.
+        amountTillEnable = objectsToWatch.Count(obj => obj != null);
         //wenn scriptsToEnable nicht aktiviert ist,sind diese Skript deaktiviert.
         foreach (MonoBehaviour script in scriptsToEnable)
         {
-            script.enabled = false;
+            script.enabled = amountTillEnable <= 0;
         }
     }
 

@@ -178,6 +178,7 @@ public class EnemyTests
         Assert.True(Until(() => plantAnim.GetBool("closed") && !leaf.GetBool("open"), 8));
         Assert.True(Until(() => Count("Potion") == 2, 3));
         Assert.True(Until(() => !plantAnim.GetBool("closed") && !boss.invincible, 3));
+        Assert.Equal(0, Count("Spit"));
 
         boss.DoHit(Scene.rightHand.gameObject, 35);
         EngineLoop.RunFrames(2);
@@ -491,15 +492,21 @@ public class EnemyTests
     public void KillOnCollideNeedsSpeedAndSparesPlayerWeapons()
     {
         Vector3 s = Begin();
-        bool Dies(string tag, float speed)
+        int deaths = 0;
+        bool Dies(string tag, float speed, bool lies = false)
         {
             GameObject pot = Obj("Pot", s), rock = Obj("Rock", s + new Vector3(0, 0, -1.5f), null, tag);
-            Box<LivingBase>(pot, Vector3.one, false);
+            LivingBase living = Box<LivingBase>(pot, Vector3.one, false);
+            (living.destroyOnDeath, deaths) = (!lies, 0);
+            living.DeathEvent += () => deaths++;
             pot.AddComponent<KillOnCollide>().minVelocityMagnitudeToKill = 3;
             rock.AddComponent<BoxCollider>();
             var body = rock.AddComponent<Rigidbody>();
-            (body.useGravity, body.velocity) = (false, new Vector3(0, 0, speed));
-            EngineLoop.RunSeconds(1);
+            for (int i = lies ? 0 : 1; i < 2; i++)
+            {
+                (body.useGravity, body.velocity, rock.transform.position) = (false, new Vector3(0, 0, speed), s + new Vector3(0, 0, -1.5f));
+                EngineLoop.RunSeconds(1);
+            }
             bool dead = pot == null;
             Object.Destroy(rock);
             Object.Destroy(pot);
@@ -509,6 +516,15 @@ public class EnemyTests
         Assert.True(Dies("Untagged", 5));
         Assert.False(Dies("Untagged", 2));
         Assert.False(Dies("PlayerWeapon", 5));
+        // A body left lying, struck twice, dies once.
+        Assert.False(Dies("Untagged", 5, true));
+        Assert.Equal(1, deaths);
+        // Only the Ground layer grounds a living: the home floor does, a crate does not.
+        LivingBase stander = Obj("Stander", Scene.startPosition.position).AddComponent<LivingBase>();
+        Assert.True(stander.IsGrounded());
+        Obj("Crate", s + Down * 0.5f).AddComponent<BoxCollider>();
+        stander.transform.position = s;
+        Assert.False(stander.IsGrounded());
         Assert.Equal(0, Debug.errorCount);
     }
 }
