@@ -48,11 +48,11 @@ public class BossKillerplant : EnemyBase
         bossActivator.Activated += BossActivator_Activated;
         killerHead._lookAtPlayer.enabled = false;
         killerHead.enabled = false;
-        invincible = true;
         // Shrunk to near zero until the fight starts; Update keeps enforcing this scale.
         transform.localScale = Vector3.one * 0.001f;
-        // Opening leaves here also clears invincible, so the boss can be hit before activation.
         OpenLeaves();
+        // Set after OpenLeaves, which clears it, so the hidden boss takes no damage before activation.
+        invincible = true;
     }
 
     private void BossActivator_Activated()

@@ -41,8 +41,8 @@ public class EnemyBase : LivingBase
             animo.Play(0, -1, Random.value);
         AddAllMeshRenderers();
 
-        // This handler is added on every enable and never removed, so re-enabling adds another
-        // flash per hit.
+        // Removed first, so re-enabling does not add another flash per hit.
+        HitEvent -= EnemyBase_HitEvent;
         HitEvent += EnemyBase_HitEvent;
     }
 

@@ -22,7 +22,7 @@ public class FireShootingTrap : MonoBehaviour
 
     /// <summary>
     /// Lights, particles, hit box and sound are switched together so the visible jet always matches
-    /// the damage area.
+    /// the damage area; only a timed (not continuous) trap's sound is faded out and stopped by its routine.
     /// </summary>
     public void SetFiring(bool val)
     {
@@ -36,7 +36,7 @@ public class FireShootingTrap : MonoBehaviour
         {
             audioSource.Play();
         }
-        else
+        else if (continuousShoot)
         {
             audioSource.Stop();
         }
