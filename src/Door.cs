@@ -97,9 +97,7 @@ public class Door : MonoBehaviour
                     noCorridorWallObj.transform.rotation = Quaternion.Euler(0, 180, 0);
                     break;
             }
-        } else {
-            // This also runs when no closing wall object is set, removing the door even though it
-            // has no connection.
+        } else if (!_hasConnection) {
             DestroyImmediate(gameObject);
         }
     }

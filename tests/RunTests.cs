@@ -68,6 +68,8 @@ public class RunTests
     [Fact]
     public void WalkingIntoThePortalBuildsAConnectedDungeonOnTheGridAndStartsFloorOne()
     {
+        // Seeded: a small dungeon may by chance have no straight corridor for secret and trap spots.
+        UnityEngine.Random.InitState(4);
         GameHandler gh = Play();
         WorldGenerator wg = gh.worldGenerator;
         GameObject stored = new GameObject("Stored");

@@ -343,7 +343,7 @@ public class WorldTests
         open.noCorridorWallObj.SetActive(false);
         foreach (Door d in new[] { facing, open, bare })
             d.CheckForCloseWall(pieces);
-        Assert.True(facing == null && bare == null);
+        Assert.True(facing == null && bare != null);
         Assert.True(open.noCorridorWallObj.activeSelf);
         Assert.Equal(90, Mathf.Round(open.noCorridorWallObj.transform.eulerAngles.y));
     }
