@@ -114,7 +114,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void Job5_ASwingHitsByWeaponStatsAndSpeedAndAnEnemySwordIsParried()
+    public void ASwingHitsByWeaponStatsAndSpeedAndAnEnemySwordIsParried()
     {
         Start();
         Transform hand = Scene.rightHand.transform;
@@ -159,7 +159,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void Job6_HoldingUseOnAStaffShootsBulletsThatHurtAndDiePastTheirDistance()
+    public void HoldingUseOnAStaffShootsBulletsThatHurtAndDiePastTheirDistance()
     {
         Start();
         BulletBase prefab = Bullet();
@@ -197,7 +197,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void Job7_ADrawnBowShootsAnArrowBySpeedAndDamageOfTheDrawThatSticks()
+    public void ADrawnBowShootsAnArrowBySpeedAndDamageOfTheDrawThatSticks()
     {
         Start();
         BowBase bow = Bow(ArrowPrefab());
@@ -238,7 +238,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void Job8_APoisonAuraChargePoisonsNearbyEnemiesInPulsesUnlessImmune()
+    public void APoisonAuraChargePoisonsNearbyEnemiesInPulsesUnlessImmune()
     {
         Start();
         PlayerLiving player = Scene.player;
@@ -268,7 +268,7 @@ public class CombatTests
     }
 
     [Fact]
-    public void Job9_AKilledEnemyDropsCoinsForThePlayerAndTellsEveryDeathListener()
+    public void AKilledEnemyDropsCoinsForThePlayerAndTellsEveryDeathListener()
     {
         Start();
         GameObject coin = Obj("Coin", Vector3.zero, "Untagged", Scene.prefabRoot);
