@@ -45,7 +45,7 @@ public class AIFlyToPlayer : AI
 
     private void Rot(float x, float y)
     {
-        base.transform.Rotate(x * Time.deltaTime, y * Time.deltaTime, 0);
+        transform.Rotate(x * Time.deltaTime, y * Time.deltaTime, 0);
     }
 
     public override void OnLoosePlayer()
@@ -65,12 +65,12 @@ public class AIFlyToPlayer : AI
     public override void OnHit(HitEventInfos infos, int dmg)
     {
         base.OnHit(infos, dmg);
-        Velocity component = infos.gameObject.GetComponent<Velocity>();
-        if ((Object)component != (Object)null)
+        Velocity hitterVelocity = infos.gameObject.GetComponent<Velocity>();
+        if (hitterVelocity != null)
         {
             // Knocks the enemy along the hitting object's velocity with speed clamped to 2..5,
             // e.g. an object at 30 gives 3 and one at 80 gives 5.
-            rigidb.velocity = component.velocity.normalized * Mathf.Min(5f, Mathf.Max(2f, component.velocity.magnitude / 10f));
+            rigidb.velocity = hitterVelocity.velocity.normalized * Mathf.Min(5f, Mathf.Max(2f, hitterVelocity.velocity.magnitude / 10f));
         }
 
         // While the stun timer is positive, FixedUpdate stops driving velocity, so the knockback
@@ -89,13 +89,13 @@ public class AIFlyToPlayer : AI
             // Resets to a random negative-or-small value so the next idle sound comes after a
             // varied wait (0.75 to 1.5 intervals).
             _idleSoundCounter = Random.Range(-idleSoundInterval * 0.5f, idleSoundInterval * 0.25f);
-            AudioManager.instance.PlayOneShotAt(base.transform.position, 1f, 0.8f, 1.2f, idleSound, 0, 12);
+            AudioManager.instance.PlayOneShotAt(transform.position, 1f, 0.8f, 1.2f, idleSound, 0, 12);
         }
 
         if (_flappingSoundCounter > flappingSoundInterval)
         {
             _flappingSoundCounter = 0f;
-            AudioManager.instance.PlayOneShotAt(base.transform.position, 0.6f, 0.9f, 1.1f, flappingSound, 0, 6);
+            AudioManager.instance.PlayOneShotAt(transform.position, 0.6f, 0.9f, 1.1f, flappingSound, 0, 6);
         }
     }
 
@@ -106,28 +106,28 @@ public class AIFlyToPlayer : AI
     /// </summary>
     public Vector3 GetNewTargetPos()
     {
-        Vector3 vector = base.transform.position + Util.RandVector(-3f, 3f, -1f, 1f, -3f, 3f);
-        Vector3 vector2 = (vector - base.transform.position).normalized;
-        if (Physics.Linecast(transform.position, vector + vector2, (int)occlusionMask))
+        Vector3 newTarget = transform.position + Util.RandVector(-3f, 3f, -1f, 1f, -3f, 3f);
+        Vector3 direction = (newTarget - transform.position).normalized;
+        if (Physics.Linecast(transform.position, newTarget + direction, occlusionMask))
         {
             return GetNewTargetPos();
         }
 
-        return vector;
+        return newTarget;
     }
 
     private void FixedUpdate()
     {
         // Turning continues even while stunned; only forward movement is suspended.
-        SmoothLook(target - base.transform.position);
+        SmoothLook(target - transform.position);
         if (stunCooldown > 0f)
         {
             return;
         }
 
         // Always flies along its facing, so steering happens only through SmoothLook rotation.
-        rigidb.velocity = base.transform.forward * moveSpeed;
-        if (Vector3.Distance(base.transform.position, target) < 0.5f && !hasSeenPlayer)
+        rigidb.velocity = transform.forward * moveSpeed;
+        if (Vector3.Distance(transform.position, target) < 0.5f && !hasSeenPlayer)
         {
             target = GetNewTargetPos();
         }
@@ -136,7 +136,7 @@ public class AIFlyToPlayer : AI
             target = GameHandler.instance.playerHeadset.position;
         }
 
-        if ((bool)(Object)debugTargetPos)
+        if (debugTargetPos)
         {
             debugTargetPos.position = target;
         }

@@ -21,7 +21,7 @@ public class AIGolem : AIWalkToEnemy
     protected override void OnReachedStopDistance()
     {
         base.OnReachedStopDistance();
-        rigidb.rotation = SmoothLook(GameHandler.instance.playerLiving.transform.position - base.transform.position);
+        rigidb.rotation = SmoothLook(GameHandler.instance.playerLiving.transform.position - transform.position);
         // The timer counts down in Update, so attacks repeat no faster than every 3 seconds.
         if (timer < 0)
         {

@@ -64,7 +64,7 @@ public class AIWalkToEnemy : AI
 
     private void FixedUpdate()
     {
-        if ((bool)rb == false)
+        if (!rb)
         {
             return;
         }
@@ -86,7 +86,7 @@ public class AIWalkToEnemy : AI
             return;
         }
 
-        if (Vector3.Distance(base.transform.position, GameHandler.instance.playerLiving.transform.position) < stopAtDistance)
+        if (Vector3.Distance(transform.position, GameHandler.instance.playerLiving.transform.position) < stopAtDistance)
         {
             OnReachedStopDistance();
             return;
@@ -99,15 +99,15 @@ public class AIWalkToEnemy : AI
         }
 
         Vector3 current = navPath.corners[currentCornerIndex];
-        if (Vector3.Distance(current, base.transform.position) < minDistanceToWaypointForNext)
+        if (Vector3.Distance(current, transform.position) < minDistanceToWaypointForNext)
         {
             currentCornerIndex++;
         }
 
-        Vector3 vector = (current - base.transform.position).normalized * moveSpeed;
+        Vector3 moveVelocity = (current - transform.position).normalized * moveSpeed;
         // Keeps the current vertical velocity so gravity still acts on the body.
-        rb.velocity = new Vector3(vector.x, rb.velocity.y, vector.z);
-        rb.rotation = SmoothLook(current - base.transform.position);
+        rb.velocity = new Vector3(moveVelocity.x, rb.velocity.y, moveVelocity.z);
+        rb.rotation = SmoothLook(current - transform.position);
     }
 
     public override void OnSeePlayer()

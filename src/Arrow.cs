@@ -48,10 +48,9 @@ public class Arrow : MonoBehaviour
             {
                 if (!this._stuck)
                 {
-                    Transform transform = base.transform;
                     // Stored so the arrow can be realigned with its flight path on impact, after
                     // the contact may already have turned it.
-                    velocity = (this._orientation = this._rb.velocity);
+                    this._orientation = velocity;
                     transform.forward = velocity;
                 }
             }
@@ -81,14 +80,14 @@ public class Arrow : MonoBehaviour
         GameHandler.instance.impactHandler.CreateImpactAt(collision.collider.sharedMaterial,
             collision.GetContact(0).point, 8, false, _str);
 
-        Transform transform = collision.transform;
-        base.transform.forward = this._orientation;
+        Transform hitTransform = collision.transform;
+        transform.forward = this._orientation;
         // Hitting a "Bullet" does not stick the arrow, so it keeps flying and can hit again.
-        this._stuck = transform.tag != "Bullet";
+        this._stuck = hitTransform.tag != "Bullet";
 
         Rigidbody parentRB = collision.collider.GetComponent<Rigidbody>();
 
-        if (transform.tag != "Bullet")
+        if (hitTransform.tag != "Bullet")
         {
             // A target with a Rigidbody gets a joint so the arrow rides along with it. Anything
             // else becomes the arrow's parent, with the arrow frozen kinematic.
@@ -103,12 +102,12 @@ public class Arrow : MonoBehaviour
             {
                 _rb.isKinematic = true;
                 this._coll.enabled = false;
-                base.transform.SetParent(collision.collider.transform, true);
+                transform.SetParent(collision.collider.transform, true);
             }
         }
 
         print(collision.collider.transform.name);
-        if (transform.tag != "Enemy" && transform.tag != "DestroyProp" && transform.tag != "Bullet")
+        if (hitTransform.tag != "Enemy" && hitTransform.tag != "DestroyProp" && hitTransform.tag != "Bullet")
         {
             return;
         }

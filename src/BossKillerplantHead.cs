@@ -29,7 +29,7 @@ public class BossKillerplantHead : MonoBehaviour
 
     private void FixedUpdate()
     {
-        if ((bool)positionToFollow)
+        if (positionToFollow)
         {
             transform.position = positionToFollow.position;
         }
@@ -73,9 +73,9 @@ public class BossKillerplantHead : MonoBehaviour
         {
             // Spawns a projectile every 0.6 seconds at 6 to 8 units per second along the head's
             // facing.
-            var go = Instantiate(spitDamageObject, shootPos.position, Quaternion.identity).GetComponent<Rigidbody>();
-            go.velocity = transform.forward * Random.Range(6f, 8f);
-            Destroy(go.gameObject, 5f);
+            var spitBody = Instantiate(spitDamageObject, shootPos.position, Quaternion.identity).GetComponent<Rigidbody>();
+            spitBody.velocity = transform.forward * Random.Range(6f, 8f);
+            Destroy(spitBody.gameObject, 5f);
             yield return new WaitForSeconds(0.6f);
         }
     }

@@ -63,7 +63,7 @@ public class BowBase : WeaponBase
         {
             if (arrowPullback.isGrabbing)
             {
-                spawnedArrow = Instantiate(arrowObject, arrowSpawnPos.position, transform.rotation) as GameObject;
+                spawnedArrow = Instantiate(arrowObject, arrowSpawnPos.position, transform.rotation);
 
                 Collider _col = spawnedArrow.GetComponent<Collider>();
                 // The arrow spawns between the limbs and must not collide with them.

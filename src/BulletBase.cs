@@ -69,7 +69,7 @@ public class BulletBase : LivingBase
         if(collision.gameObject.tag == "Enemy" && shotFromPlayer == true)
         {
             EnemyBase enemyBase = collision.gameObject.GetComponent<EnemyBase>();
-            if ((bool)enemyBase)
+            if (enemyBase)
             {
                 enemyBase.DoHit(this.gameObject, bulletDamage, attackType, collision.GetContact(0).point);
             }
@@ -93,7 +93,7 @@ public class BulletBase : LivingBase
         // lingering particles can finish in place.
         OnDeath(source, 5f);
         
-        if ((bool)connectedLight)
+        if (connectedLight)
         {
             connectedLight.enabled = false;
         }
@@ -101,11 +101,11 @@ public class BulletBase : LivingBase
         rigidb.velocity = Vector3.zero;
         rigidb.constraints = RigidbodyConstraints.FreezeAll;
 
-        if ((bool)GetComponent<ParticleSystem>())
+        if (GetComponent<ParticleSystem>())
         {
             emissionModule.enabled = false;
         }
-        if((bool)meshRend)
+        if(meshRend)
         {
             meshRend.enabled = false;
         }

@@ -5,7 +5,7 @@ public class ButtonEndRun : MonoBehaviour
 {
 	void Start()
 	{
-		GetComponent<VRTK_InteractableObject>().InteractableObjectUsed += new InteractableObjectEventHandler(Obj_InteractableObjectUsed);
+		GetComponent<VRTK_InteractableObject>().InteractableObjectUsed += Obj_InteractableObjectUsed;
 	}
 
 	/// <summary>

@@ -24,7 +24,7 @@ public class BuyItem : MonoBehaviour
 	/// </summary>
 	public void SpawnItem(GameObject g)
 	{
-		GameObject spawned = (GameObject)Instantiate(g, transform.position, Quaternion.identity);
+		GameObject spawned = Instantiate(g, transform.position, Quaternion.identity);
 		_spawnedItem = spawned.GetComponent<ItemBase>();
 		_spawnedItem.currentlyInShop = true;
 		_spawnedItem.transform.SetParent(transform, true);
@@ -36,7 +36,7 @@ public class BuyItem : MonoBehaviour
 		_interactableObj.isUsable = false;
 
 		// Price is scaled by the player's multiplier once at spawn, e.g. 50 at 0.9 becomes 45.
-		_spawnedItem.priceInShop = (int)Mathf.RoundToInt(_spawnedItem.priceInShop * GameHandler.instance.playerLiving.shopPriceMultiplier);
+		_spawnedItem.priceInShop = Mathf.RoundToInt(_spawnedItem.priceInShop * GameHandler.instance.playerLiving.shopPriceMultiplier);
 
 
 		_spawnedItem.gameObject.AddComponent<RotateWhenIdle>();

@@ -100,8 +100,8 @@ public class ItemPotion : ItemBase
         {
             return;
         }
-        ParticleSystem newParticleSys = (Instantiate(potionCloudParticles, transform.position, Quaternion.identity) 
-            as GameObject).GetComponent<ParticleSystem>();
+        ParticleSystem newParticleSys = Instantiate(potionCloudParticles, transform.position, Quaternion.identity)
+            .GetComponent<ParticleSystem>();
 
         newParticleSys.GetComponent<ParticleSystemRenderer>().material = cloudMaterial;
         Destroy(newParticleSys.gameObject, 10);

@@ -22,7 +22,7 @@ public class ThrowableBase : LivingBase
         if (collision.gameObject.tag == "Enemy" && thrownFromPlayer)
         {
             EnemyBase enemyBase = collision.gameObject.GetComponent<EnemyBase>();
-            if ((bool)enemyBase)
+            if (enemyBase)
             {
                 enemyBase.Knockback(collision.GetContact(0).point, knockback);
                 enemyBase.DoHit(this.gameObject, throwDamage, attacktype, collision.GetContact(0).point);
