@@ -176,11 +176,11 @@ public class ArrowPullback : MonoBehaviour
 
                         // These three values rise with the draw. At pullback 0 they are 0.55, 0.8
                         // and 0.85; at 0.45 with maxPullback 0.45 they are 1, 1.25 and 1.3.
-                        float _amount = 1 - (maxPullback - currentPullback);
-                        float _maxamount = 0.8f + currentPullback;
-                        float _amount2 = 0.85f + currentPullback;
+                        float _volume = 1 - (maxPullback - currentPullback);
+                        float _minPitch = 0.8f + currentPullback;
+                        float _maxPitch = 0.85f + currentPullback;
 
-                        AudioManager.instance.PlayOneShotAt(transform.position, _amount, _maxamount, _amount2, _bowBase.audioDraw,
+                        AudioManager.instance.PlayOneShotAt(transform.position, _volume, _minPitch, _maxPitch, _bowBase.audioDraw,
                             1, 12);
 
                         DoHapticPulse(currentPullback);

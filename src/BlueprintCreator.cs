@@ -64,9 +64,9 @@ public class BlueprintCreator : MonoBehaviour
         // blueprint.
         if (room.spawnedRotation == 1)
         {
-            float oldX = _center.z;
+            float oldZ = _center.z;
             _center.z = -_center.x;
-            _center.x = oldX;
+            _center.x = oldZ;
         }
         else if (room.spawnedRotation == 2)
         {
@@ -74,9 +74,9 @@ public class BlueprintCreator : MonoBehaviour
         }
         else if (room.spawnedRotation == 3)
         {
-            float oldX = _center.z;
+            float oldZ = _center.z;
             _center.z = _center.x;
-            _center.x = -oldX;
+            _center.x = -oldZ;
         }
 
         g.transform.rotation = transform.rotation;

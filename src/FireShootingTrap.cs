@@ -9,7 +9,7 @@ public class FireShootingTrap : MonoBehaviour
     /// Volume drops by this per second, so the fade takes 1/4 s; the off wait subtracts that time
     /// so one cycle stays on + off seconds.
     /// </summary>
-    private float fadeOutTime = 4;
+    private float fadeOutSpeed = 4;
 
     public ParticleSystem particles;
     public BoxCollider damageCollider;
@@ -75,11 +75,11 @@ public class FireShootingTrap : MonoBehaviour
             {
                 audioSource.volume = i;
                 yield return null;
-                i -= Time.deltaTime * fadeOutTime;
+                i -= Time.deltaTime * fadeOutSpeed;
             }
             audioSource.Stop();
             // With shootTimeOff below 0.25 the wait is negative and acts as no wait.
-            yield return new WaitForSeconds(shootTimeOff - 1 / fadeOutTime);
+            yield return new WaitForSeconds(shootTimeOff - 1 / fadeOutSpeed);
         }
     }
 }

@@ -66,14 +66,14 @@ public class GameHandler : MonoBehaviour
     void OnEnable()
     {
         Debug.Log(leftControllerEvents);
-        leftControllerEvents.ButtonTwoPressed += LeftControllerEvents_ButtonOnePressed;
-        rightControllerEvents.ButtonTwoPressed += RightControllerEvents_ButtonOnePressed;
+        leftControllerEvents.ButtonTwoPressed += LeftControllerEvents_ButtonTwoPressed;
+        rightControllerEvents.ButtonTwoPressed += RightControllerEvents_ButtonTwoPressed;
     }
 
     void OnDisable()
     {
-        leftControllerEvents.ButtonTwoPressed -= LeftControllerEvents_ButtonOnePressed;
-        rightControllerEvents.ButtonTwoPressed -= RightControllerEvents_ButtonOnePressed;
+        leftControllerEvents.ButtonTwoPressed -= LeftControllerEvents_ButtonTwoPressed;
+        rightControllerEvents.ButtonTwoPressed -= RightControllerEvents_ButtonTwoPressed;
     }
 
 
@@ -104,12 +104,12 @@ public class GameHandler : MonoBehaviour
         }
     }
 
-    void RightControllerEvents_ButtonOnePressed(object sender, ControllerInteractionEventArgs e)
+    void RightControllerEvents_ButtonTwoPressed(object sender, ControllerInteractionEventArgs e)
     {
 
     }
 
-    void LeftControllerEvents_ButtonOnePressed(object sender, ControllerInteractionEventArgs e)
+    void LeftControllerEvents_ButtonTwoPressed(object sender, ControllerInteractionEventArgs e)
     {
 
     }

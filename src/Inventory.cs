@@ -15,21 +15,21 @@ public class Inventory : MonoBehaviour
     {
         // Either controller's button two toggles the same inventory. The handlers are never
         // removed, so they outlive this object if it is destroyed.
-        GameHandler.instance.leftControllerEvents.ButtonTwoPressed += LeftControllerEvents_StartMenuPressed;
-        GameHandler.instance.rightControllerEvents.ButtonTwoPressed += RightControllerEvents_StartMenuPressed;
+        GameHandler.instance.leftControllerEvents.ButtonTwoPressed += LeftControllerEvents_ButtonTwoPressed;
+        GameHandler.instance.rightControllerEvents.ButtonTwoPressed += RightControllerEvents_ButtonTwoPressed;
 
         _leftController = GameHandler.instance.leftControllerEvents.transform;
         _rightController = GameHandler.instance.rightControllerEvents.transform;
     }
 
-    private void RightControllerEvents_StartMenuPressed(object sender, VRTK.ControllerInteractionEventArgs e)
+    private void RightControllerEvents_ButtonTwoPressed(object sender, VRTK.ControllerInteractionEventArgs e)
     {
-        Routine();
+        Toggle();
     }
 
-    private void LeftControllerEvents_StartMenuPressed(object sender, VRTK.ControllerInteractionEventArgs e)
+    private void LeftControllerEvents_ButtonTwoPressed(object sender, VRTK.ControllerInteractionEventArgs e)
     {
-        Routine();
+        Toggle();
     }
 
     void EnableBaseInteract()
@@ -59,15 +59,15 @@ public class Inventory : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets _opened to true first so that Routine's toggle always ends closed, whatever the current
+    /// Sets _opened to true first so that Toggle always ends closed, whatever the current
     /// state.
     /// </summary>
     public void Close()
     {
         _opened = true;
-        Routine();
+        Toggle();
     }
-    void Routine()
+    void Toggle()
     {
         _opened = !_opened;
 

@@ -29,15 +29,15 @@ public class QuickInventory : UtilBehavior
         // if something moves it.
         transform.localPosition = new Vector3(-0.041f, 0.0949f, -0.1688f);
 
-        float test = Vector3.Angle(dir, transform.forward);
+        float angle = Vector3.Angle(dir, transform.forward);
         // Opens below 50 degrees and closes above 70. The gap stops it flickering near a single
         // threshold.
-        if (test < 50 && !_isOpen)
+        if (angle < 50 && !_isOpen)
         {
             StartCoroutine(PopUp(12));
             _isOpen = true;
         }
-        else if (test > 70 && _isOpen)
+        else if (angle > 70 && _isOpen)
         {
             StartCoroutine(Shrink(12));
             _isOpen = false;

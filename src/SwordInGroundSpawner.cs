@@ -53,11 +53,11 @@ public class SwordInGroundSpawner : MonoBehaviour
 		if (_stuck)
 		{
 			_stuck = false;
-			StartCoroutine(Test(sender));
+			StartCoroutine(WaitAFrame(sender));
 		}
 	}
 
-	IEnumerator Test(object sender)
+	IEnumerator WaitAFrame(object sender)
 	{
 		yield return null;
 	}
