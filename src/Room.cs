@@ -101,31 +101,31 @@ public class Room : MonoBehaviour {
     private void OnDrawGizmos()
     {
         switch (spawnedType) {
-            case 0: // wurst
+            case ROOM_WURST:
                 Gizmos.color = Color.black;
                 break;
-            case 1:// drapp
+            case ROOM_DRANPAPP:
                 Gizmos.color = Color.gray;
                 break;
-            case 3:
+            case ROOM_BOSS:
                 Gizmos.color = Color.red;
                 break;
-            case 6:
+            case ROOM_ITEM:
                 Gizmos.color = Color.yellow;
                 break;
-            case 2: 
+            case ROOM_SHOP:
                 Gizmos.color = Color.magenta;
                 break;
-            case 7:
+            case ROOM_SEMIBOSS:
                 Gizmos.color = Color.green;
                 break;
-            case 5:
+            case ROOM_START:
                 Gizmos.color = Color.blue;
                 break;
-            case 4:
+            case ROOM_SECRET:
                 Gizmos.color = Color.magenta;
                 break;
-            case 8:
+            case ROOM_UNLOCK:
                 Gizmos.color = Color.cyan;
                 break;
         }

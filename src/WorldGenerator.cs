@@ -102,7 +102,7 @@ public class WorldGenerator : MonoBehaviour
         currentRoomObject.transform.SetParent(transform, true);
         Room _currentStartRoom = currentRoomObject.GetComponent<Room>();
         currentStartRoom = _currentStartRoom;
-        _currentStartRoom.spawnedType = 5;//spawn platform
+        _currentStartRoom.spawnedType = Room.ROOM_START;
         _currentStartRoom.isStartRoom = true;
 
         BlueprintCreator currentBpCreator = currentRoomObject.GetComponent<BlueprintCreator>();
@@ -151,9 +151,8 @@ public class WorldGenerator : MonoBehaviour
         }
         Physics.autoSimulation = true;
 
-        foreach (Transform _x in roomList)
+        foreach (Transform xform in roomList)
         {
-            Transform xform = _x;
             float roundX = Mathf.Round(xform.transform.position.x);
             float roundZ = Mathf.Round(xform.transform.position.z);
             Room room = xform.GetComponent<Room>();
@@ -309,7 +308,7 @@ public class WorldGenerator : MonoBehaviour
             {
                 for (int j = zStart; j < zEnd; j++)
                 {
-                    _map[i, j] = 1;
+                    _map[i, j] = MAP_ID_ROOM;
                 }
             }
 
@@ -319,15 +318,15 @@ public class WorldGenerator : MonoBehaviour
             {
                 int xGrid = (Mathf.RoundToInt(_y.transform.position.x) - minX) / 4;
                 int zGrid = (Mathf.RoundToInt(_y.transform.position.z) - minZ) / 4;
-                if (_map[xGrid, zGrid] == 1)
+                if (_map[xGrid, zGrid] == MAP_ID_ROOM)
                 {
                     _map[xGrid, zGrid] = MAP_ID_DOOR;
                 }
-                else if (_map[xGrid - 1, zGrid] == 1)
+                else if (_map[xGrid - 1, zGrid] == MAP_ID_ROOM)
                 {
                     _map[xGrid - 1, zGrid] = MAP_ID_DOOR;
                 }
-                else if (_map[xGrid, zGrid - 1] == 1)
+                else if (_map[xGrid, zGrid - 1] == MAP_ID_ROOM)
                 {
                     _map[xGrid, zGrid - 1] = MAP_ID_DOOR;
                 }
@@ -403,11 +402,11 @@ public class WorldGenerator : MonoBehaviour
                         chosenRoad.Add(newPos);
                         break;
                     }
-                    else if (GetMapVal(newPos) == 0 || GetMapVal(newPos) == MAP_ID_CORRIDOR_3 || GetMapVal(newPos) == MAP_ID_CORRIDOR_2)
+                    else if (GetMapVal(newPos) == MAP_ID_CLEAR || GetMapVal(newPos) == MAP_ID_CORRIDOR_3 || GetMapVal(newPos) == MAP_ID_CORRIDOR_2)
                     {
-                        List<Vector2Int> save2 = new List<Vector2Int>(saveRoads[j]);
-                        save2.Add(newPos);
-                        saveRoads.Add(save2);
+                        List<Vector2Int> newRoad = new List<Vector2Int>(saveRoads[j]);
+                        newRoad.Add(newPos);
+                        saveRoads.Add(newRoad);
                         // Cells are marked visited so they are queued only once. These marks must
                         // be cleared again before the next connection.
                         SetMapVal(newPos, MAP_ID_VISITED);
@@ -437,7 +436,7 @@ public class WorldGenerator : MonoBehaviour
             int stamp = Util.IsValid(wideCorridorProbability) ? MAP_ID_CORRIDOR_3 : MAP_ID_CORRIDOR_2;
             foreach (Vector2Int _val in _path)
             {
-                if (_map[_val.x, _val.y] == 0)
+                if (_map[_val.x, _val.y] == MAP_ID_CLEAR)
                 {
                     _map[_val.x, _val.y] = stamp;
                 }
@@ -466,12 +465,12 @@ public class WorldGenerator : MonoBehaviour
 
 
         System.Random rand = new System.Random();
-        string[] theSecrets = availablePos.ToArray();
-        Util.Shuffle(rand, theSecrets);
-        for (int i = 0; i < Mathf.Min(maxSecretAreas, theSecrets.Length); i++)
+        string[] spots = availablePos.ToArray();
+        Util.Shuffle(rand, spots);
+        for (int i = 0; i < Mathf.Min(maxSecretAreas, spots.Length); i++)
         {
-            string[] poses = theSecrets[i].Split(',');
-            _map[int.Parse(poses[0]), int.Parse(poses[1])] = MAP_ID_SECRET_SPAWN; // 7 = secret spot marker
+            string[] poses = spots[i].Split(',');
+            _map[int.Parse(poses[0]), int.Parse(poses[1])] = MAP_ID_SECRET_SPAWN;
             print("set secret at: " + poses[0] + " " + poses[1]);
         }
 
@@ -493,11 +492,11 @@ public class WorldGenerator : MonoBehaviour
         }
 
 
-        theSecrets = availablePos.ToArray();
-        Util.Shuffle(rand, theSecrets);
-        for (int i = 0; i < Mathf.Min(maxCorridorTrapAreas, theSecrets.Length); i++)
+        spots = availablePos.ToArray();
+        Util.Shuffle(rand, spots);
+        for (int i = 0; i < Mathf.Min(maxCorridorTrapAreas, spots.Length); i++)
         {
-            string[] poses = theSecrets[i].Split(',');
+            string[] poses = spots[i].Split(',');
             _map[int.Parse(poses[0]), int.Parse(poses[1])] = MAP_ID_CORRIDOR_TRAP;
             print("set corridor trap at: " + poses[0] + " " + poses[1]);
         }
@@ -546,9 +545,9 @@ public class WorldGenerator : MonoBehaviour
             }
         }
 
-        foreach (Transform rooms2 in roomList)//change rooms from blueprint to real room
+        foreach (Transform room in roomList)//change rooms from blueprint to real room
         {
-            BlueprintCreator creator = rooms2.GetComponent<BlueprintCreator>();
+            BlueprintCreator creator = room.GetComponent<BlueprintCreator>();
             if (creator != null) creator.ExchangeBlueprintForOriginal();
         }
         //spawn corridor from hashtable;
@@ -661,15 +660,15 @@ public class WorldGenerator : MonoBehaviour
     private Transform[] GetClosestDoors(Room _room1, Room _room2)
     {
         Transform a = null, b = null;
-        float save = float.MaxValue;
+        float minDist = float.MaxValue;
         foreach (Door _x in _room1.doors)
         {
             foreach (Door _y in _room2.doors)
             {
                 float dist = Vector3.Distance(_x.transform.position, _y.transform.position);
-                if (dist < save)
+                if (dist < minDist)
                 {
-                    save = dist;
+                    minDist = dist;
                     a = _x.transform;
                     b = _y.transform;
                 }
