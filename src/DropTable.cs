@@ -37,21 +37,20 @@ public class DropTable : MonoBehaviour
     {
         foreach (var e in dropEntries)
         {
-            var _e = e;
             // A probability of 1 always drops and 0 almost never does, because Random.value can
             // return 0.
-            if (_e.probability >= Random.value)
+            if (e.probability >= Random.value)
             {
-                int amountToSpawn = _e.amount;
-                if (_e.hasRandomAmount)
-                    amountToSpawn = Random.Range(_e.minAmount, _e.maxAmount + 1);
+                int amountToSpawn = e.amount;
+                if (e.hasRandomAmount)
+                    amountToSpawn = Random.Range(e.minAmount, e.maxAmount + 1);
 
                 // One offset is rolled per entry, so every copy of that entry spawns at the same
                 // point.
-                Vector3 randSpawnOffset = new Vector3(Random.Range(-_e.randSpawnOffsetBetweenObjs.x, _e.randSpawnOffsetBetweenObjs.x), Random.Range(-_e.randSpawnOffsetBetweenObjs.y, _e.randSpawnOffsetBetweenObjs.y),Random.Range(-_e.randSpawnOffsetBetweenObjs.z,_e.randSpawnOffsetBetweenObjs.z));
+                Vector3 randSpawnOffset = new Vector3(Random.Range(-e.randSpawnOffsetBetweenObjs.x, e.randSpawnOffsetBetweenObjs.x), Random.Range(-e.randSpawnOffsetBetweenObjs.y, e.randSpawnOffsetBetweenObjs.y),Random.Range(-e.randSpawnOffsetBetweenObjs.z,e.randSpawnOffsetBetweenObjs.z));
                 for (int i = 0; i < amountToSpawn; i++)
                 {
-                    var v = Instantiate(_e.objToDrop, transform.position + dropOffset + randSpawnOffset,
+                    var v = Instantiate(e.objToDrop, transform.position + dropOffset + randSpawnOffset,
                         Quaternion.identity);
                     
                     // Only coins get a small upward impulse of 1..3 from the enemy's position.

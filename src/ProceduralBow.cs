@@ -65,7 +65,6 @@ public class ProceduralBow : ProceduralBase
 
 		string name = "";
 		// With no arc rolled, any string tier is accepted.
-		int arcTier = arcData != null ? arcData.tier : int.MinValue;
 		int minTier = arcData != null ? arcData.tier - maxTierDifference : int.MinValue;
 
 		// Gives up after 100 rerolls; the last string stays even if its tier is still too low.

@@ -65,7 +65,6 @@ public class ProceduralSword : ProceduralBase
 
 		string name = "";
 		// With no blade rolled, any handle tier is accepted.
-		int arcTier = bladeData != null ? bladeData.tier : int.MinValue;
 		int minTier = bladeData != null ? bladeData.tier - maxTierDifference : int.MinValue;
 
 		// Gives up after 100 rerolls and keeps whichever handle came last.
